@@ -1,0 +1,766 @@
+#define DEBUG
+using Zaltefen;
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Runtime.InteropServices;
+using static Module1;
+
+namespace RFServerWrapper {
+	public partial class RFServerWrapper {
+		private IRFServerWrapperCallback callback;
+		public List<RFWinClientConnection> clients;
+		public unsafe _RFD3DRenderManager* classicRenderManager;
+		public unsafe _RFWindowsCameraCapture* cameraCaptureMethod;
+		public readonly Dictionary<Int32, String> clientFrameDicitonary;
+		public String broadcastName;
+		public Boolean usingSystemName;
+		public String broadcastPassword;
+		public Boolean DisplayCaptureEnabled;
+		public Boolean enableDecodedFrameLogging;
+		public unsafe RFDX11RenderManager* renderManager;
+		public unsafe _RFServer* server;
+		public unsafe _RFWindowsMicrophoneCapture* microphoneRecorder;
+
+		private Boolean prd;
+		private GCHandle voidContextHandle;
+		public Boolean useClassicRenderer;
+		private unsafe _RFLocalDisplayConnection* displayCapture;
+		private unsafe _APVideoWindowsCapture* videoCapture;
+		public unsafe void BeginTransaction() {
+			RFServerBeginTransaction(server);
+		}
+		public unsafe void BringToFront() {
+			RFServerBringToFront(server);
+		}
+		[return: MarshalAs(UnmanagedType.I1)]
+		public unsafe Boolean ClassHubGetHideIntroWindow() {
+			return RFServerClassHubGetHideIntroWindow(server);
+		}
+		public unsafe void ClassHubSetHideIntroWindow([MarshalAs(UnmanagedType.I1)] Boolean hide) {
+			RFServerClassHubSetHideIntroWindow(server, hide);
+		}
+		public unsafe void DenyRemotePairing(Int32 remoteId) {
+			RFServerDenyRemotePairing(server);
+		}
+		[return: MarshalAs(UnmanagedType.I1)]
+		public unsafe Boolean DoesClientHaveMirroringConnection(Int32 clientIndex) {
+			return RFServerDoesClientHaveMirroringConnection(server, clientIndex);
+		}
+		public unsafe void EndTransaction() {
+			RFServerEndTransaction(server);
+		}
+		public unsafe Int32 GetActiveConnections() {
+			return RFServerGetActiveConnections(server);
+		}
+		[return: MarshalAs(UnmanagedType.I1)]
+		public unsafe Boolean GetClientEmphasized(Int32 clientIndex) {
+			// The native call reports emphasis as an integer, and only 1 counts as emphasized.
+			Boolean emphasize = RFServerIsClientEmphasized(server, clientIndex) == 1;
+			return emphasize;
+		}
+		/// <summary>
+		/// Returns null both when no client list has been set and when no client has the given
+		/// index. The first match wins.
+		/// </summary>
+		public RFWinClientConnection GetClientWithIndex(Int32 clientIndex) {
+			RFWinClientConnection msg = null;
+			if (clients == null)
+				return msg;
+			foreach(RFWinClientConnection client in clients) {
+				if (client.Index == clientIndex) {
+					msg = client;
+					break;
+				}
+			}
+
+			return msg;
+		}
+		/// <summary>
+		/// Returns the extra degrees to add to a client's rotation so the picture shows in its
+		/// forced orientation instead of the one the device reports. The result is always 0, 90,
+		/// 180 or 270. It is 0 when no orientation is forced, when the two orientations match, or
+		/// when either value is outside 1..4. The forcedOrientation argument is not read; the value
+		/// stored on the connection is used.
+		/// </summary>
+		public Int32 GetCompensationWithClientAndForcedOrientation(RFWinClientConnection clientConnection, RFServerWrapperDeviceOrientation forcedOrientation) {
+			Debug.WriteLine("GetCompensationWithClientAndForcedOrientation");
+			Int32 compensation = 0;
+			// A ForcedOrientation of 0 means nothing is forced, so no compensation applies.
+			if (clientConnection.ForcedOrientation != 0) {
+				Int32 currentOrientation = clientConnection.Orientation;
+				// The outer switch is the reported orientation and the inner one is the forced
+				// orientation. Per the debug labels, 1 is left, 2 is right, 3 is bottom and 4 is
+				// top. Opposite sides always give 180. For example, reported left (1) with forced
+				// top (4) gives 90, while reported top (4) with forced left (1) gives 270, so the
+				// pairs are not symmetric.
+				switch(currentOrientation) {
+					case 1:
+						Debug.WriteLine("\tcurrent orientation: left");
+						Int32 left = clientConnection.ForcedOrientation;
+						switch(left) {
+							case 2:
+								compensation = 180;
+								break;
+							case 3:
+								compensation = 270;
+								break;
+							case 4:
+								compensation = 90;
+								break;
+							default:
+								compensation = 0;
+								break;
+						}
+						break;
+					case 2:
+						Debug.WriteLine("\tcurrent orientation: right");
+						Int32 right = clientConnection.ForcedOrientation;
+						switch(right) {
+							case 1:
+								compensation = 180;
+								break;
+							case 3:
+								compensation = 90;
+								break;
+							case 4:
+								compensation = 270;
+								break;
+							default:
+								compensation = 0;
+								break;
+						}
+						break;
+					case 3:
+						Debug.WriteLine("\tcurrent orientation: bottom");
+						Int32 bottom = clientConnection.ForcedOrientation;
+						switch(bottom) {
+							case 1:
+								compensation = 90;
+								break;
+							case 2:
+								compensation = 270;
+								break;
+							case 4:
+								compensation = 180;
+								break;
+							default:
+								compensation = 0;
+								break;
+						}
+						break;
+					case 4:
+						Debug.WriteLine("\tcurrent orientation: top");
+						Int32 top = clientConnection.ForcedOrientation;
+						switch(top) {
+							case 1:
+								compensation = 270;
+								break;
+							case 2:
+								compensation = 90;
+								break;
+							case 3:
+								compensation = 180;
+								break;
+							default:
+								compensation = 0;
+								break;
+						}
+						break;
+				}
+			}
+
+			return compensation;
+		}
+		public unsafe List<RFWinClientConnection> GetDevices() {
+			List<RFWinClientConnection> ret = new List<RFWinClientConnection>();
+			RFServerGetDevices(server);
+			return ret;
+		}
+		[return: MarshalAs(UnmanagedType.I1)]
+		public unsafe Boolean GetIsActive() {
+			return RFServerIsActive(server);
+		}
+		[return: MarshalAs(UnmanagedType.I1)]
+		public unsafe Boolean GetIsMiracastSupported() {
+			return RFServerIsMiracastSupported(server);
+		}
+		[return: MarshalAs(UnmanagedType.I1)]
+		public unsafe Boolean GetIsRunning() {
+			return RFServerIsRunning(server);
+		}
+		[return: MarshalAs(UnmanagedType.I1)]
+		public unsafe Boolean GetIsPlayingVideo() {
+			return RFServerIsPlayingVideo(server);
+		}
+		[return: MarshalAs(UnmanagedType.I1)]
+		public unsafe Boolean GetIsPlayingVideoForClient(Int32 clientIndex) {
+			return RFServerIsPlayingVideoForClient(server, clientIndex);
+		}
+		public unsafe Int32 GetMaxConnections() {
+			return RFServerGetMaxConnections(server);
+		}
+		public IRFServerWrapperCallback GetNativeCallback() {
+			return callback;
+		}
+		public unsafe RFServerWrapperOptimizeMode GetOptimizeMode() {
+			return (RFServerWrapperOptimizeMode)RFServerGetOptimizeMode(server);
+		}
+		/// <summary>
+		/// Returns an empty string when there is no native server. Otherwise it encodes the
+		/// broadcast IP into a short connect code.
+		/// </summary>
+		public unsafe String GetQuickConnectCode() {
+			if (server == null)
+				return "";
+
+			SByte* hostCStr = SQStringCString(RFServerGetBroadcastIP(server));
+			SByte* quickConnect = APRFBase30EncodeIP(hostCStr);
+			String ret = new String(quickConnect);
+			// The encoded C string is owned by this side. It is copied into a managed string
+			// first, then freed with the C runtime's free.
+			free(quickConnect);
+			return ret;
+		}
+		public unsafe String GetValueFromSQKVStore(String key, [MarshalAs(UnmanagedType.I1)] Boolean useSecure) {
+			var encodedKey = CreateSqStringFromManaged(key);
+			return ConvertSqStringToManaged(RFServerGetValueFromKVStoreAsString(server, encodedKey, useSecure));
+		}
+		/// <summary>
+		/// This only clears the pointer, and every later native call then receives a null server.
+		/// </summary>
+		public unsafe void NativeDestroy() {
+			this.server = null;
+		}
+		/// <summary>
+		/// The password is optional and is passed as a null C string when absent. Only the
+		/// password's HGlobal copy is freed here.
+		/// </summary>
+		public unsafe void NativeRun(String bonjour, String password, RFServerWrapperOptimizeMode optimizeFor) {
+			enableDecodedFrameLogging = false;
+			broadcastName = bonjour;
+			broadcastPassword = password;
+			IntPtr cPassword = default(IntPtr);
+			SByte* passwordCString = null;
+			if (password != null) {
+				cPassword = Marshal.StringToHGlobalAnsi(password);
+				passwordCString = (SByte*)cPassword.ToPointer();
+			}
+
+			IntPtr cBroadcastName = Marshal.StringToHGlobalAnsi(bonjour);
+			SByte* bonjourCString = (SByte*)cBroadcastName.ToPointer();
+			// The native call reads both C strings during the call, so the password buffer can
+			// only be freed after it returns.
+			RFServerRun(server, bonjourCString, passwordCString, 32, 0, (Int32)optimizeFor);
+			if (password != null) {
+				Marshal.FreeHGlobal(cPassword);
+			}
+		}
+		/// <summary>
+		/// Both the name and the password are wrapped in native strings. Those strings are released
+		/// once RFServerStart has been called.
+		/// </summary>
+		public unsafe void NativeStart(String bonjour, String password) {
+			Debug.WriteLine("Native start");
+			Logger.P("Native start");
+			broadcastName = bonjour;
+			broadcastPassword = password;
+			IntPtr cPassword = Marshal.StringToHGlobalAnsi(password);
+			void* passwordPtr = (void*)cPassword.ToPointer();
+
+			IntPtr cBroadcastName = Marshal.StringToHGlobalAnsi(bonjour);
+			_SQString* broadcastNameStr = SQStringWithCString((SByte*)cBroadcastName.ToPointer(), 0u);
+			_SQString* broadcastPass = SQStringWithCString((SByte*)passwordPtr, 0u);
+			RFServerStart(server, broadcastNameStr, broadcastPass);
+			// Releasing right after the start call is done on the assumption that the server keeps
+			// its own reference if it needs one.
+			SQObjectRelease(broadcastNameStr);
+			SQObjectRelease(broadcastPass);
+		}
+		public unsafe void NativeStop() {
+			Debug.WriteLine("Native stop");
+			Logger.P("Native stop");
+
+			RFServerStop(server);
+		}
+		public unsafe void NativeSetPrd([MarshalAs(UnmanagedType.I1)] Boolean prd, UInt64 value) {
+			RFServerSetPRD(server, (Byte)(prd ? 1 : 0), value);
+		}
+		public unsafe void NativeTrip() {
+			RFServerTrip(server);
+		}
+		public unsafe void PauseVideo() {
+			RFServerPauseVideo(server);
+		}
+		public unsafe void PauseVideoForClient(Int32 clientIndex) {
+			RFServerPauseVideoForClient(server, clientIndex);
+		}
+		public unsafe void PlayVideo() {
+			RFServerPlayVideo(server);
+		}
+		public unsafe void PlayVideoForClient(Int32 clientIndex) {
+			RFServerPlayVideoForClient(server, clientIndex);
+		}
+		public unsafe void RemoveAllConnections() {
+			RFServerRemoveAllConnections(server);
+		}
+		public unsafe void RemoveAllConnectionsForClient(Int32 clientIndex) {
+			RFServerRemoveAllConnectionsForClient(server, clientIndex);
+		}
+		/// <summary>
+		/// Re-sends the stored name through SetBroadcastName, which also re-applies the system-name
+		/// flag.
+		/// </summary>
+		public void RestartBroadcast() {
+			Logger.P("Restart broadcast");
+			SetBroadcastName(broadcastName);
+		}
+		public unsafe void SeekVideo(Double time) {
+			RFServerSeekVideo(server, time);
+		}
+		public unsafe void SeekVideoForClient(Double time, Int32 clientIndex) {
+			RFServerSeekVideoForClient(server, time, clientIndex);
+		}
+		public unsafe void SendClientFrameSelected(String clientFrame, Int32 clientIndex) {
+			IntPtr cFrame = Marshal.StringToHGlobalAnsi(clientFrame);
+			_SQString* frame = SQStringWithCString((SByte*)cFrame.ToPointer(), 0u);
+
+			RFServerSetClientDeviceFrame(server, clientIndex, frame);
+
+			RFWinClientConnection client = GetClientWithIndex(clientIndex);
+			if (client != null)
+				client.DeviceFrameString = clientFrame;
+		}
+
+		public unsafe void SendRemotePairCode(String remoteCode, Int32 remoteId) {
+			IntPtr cCode = Marshal.StringToHGlobalAnsi(remoteCode);
+			_SQString* code = SQStringWithCString((SByte*)cCode.ToPointer(), 0u);
+			RFServerSendRemotePairCode(server, remoteId, code);
+		}
+		public unsafe void SendToBack() {
+			RFServerSendToBack(server);
+		}
+		public unsafe void SetBaseAudioPort(Int32 port) {
+			RFServerSetBaseAudioPort(server, port);
+		}
+		public unsafe void SetBroadcastName(String name) {
+			broadcastName = name;
+			IntPtr cName = Marshal.StringToHGlobalAnsi(name);
+			SByte* cNameCString = (SByte*)cName.ToPointer();
+			// The system-name flag is sent before the name so the server applies the new name
+			// under the current mode.
+			RFServerSetUsingSystemName(server, usingSystemName ? true : false);
+			RFServerSetName(server, SQStringWithCString(cNameCString, 0u));
+		}
+		public unsafe void SetCameraCaptureDevice(RFWinWebcamDevice device) {
+			IntPtr cName = Marshal.StringToHGlobalAnsi(device.Name);
+			SByte* cNameCString = (SByte*)cName.ToPointer();
+			IntPtr cId = Marshal.StringToHGlobalAnsi(device.Id);
+			SByte* cIdCString = (SByte*)cId.ToPointer();
+			RFWindowsCameraCaptureSetDevice(cameraCaptureMethod, cIdCString, cNameCString);
+		}
+		public unsafe void SetClientVisibility(Int32 clientIndex, [MarshalAs(UnmanagedType.I1)] Boolean isVisible) {
+			// The flag goes through an integer and back to a bool, so the native call receives
+			// exactly true or false.
+			Int32 visibleByte = (Int32)(isVisible ? 1 : 0);
+			RFServerSetClientVisibility(server, clientIndex, visibleByte > 0);
+		}
+		public unsafe void SetClientEmphasized(Int32 clientIndex, [MarshalAs(UnmanagedType.I1)] Boolean emphasize) {
+			Int32 emphasizedByte = (Int32)(emphasize ? 1 : 0);
+			RFServerSetClientEmphasized(server, clientIndex, emphasizedByte);
+		}
+		[return: MarshalAs(UnmanagedType.I1)]
+		public Boolean SetClientCurrentlyStreaming(Int32 clientIndex, Int32 currentlyStreaming) {
+			RFWinClientConnection client = GetClientWithIndex(clientIndex);
+			if (client == null)
+				return false;
+			if (client.CurrentlyStreaming == currentlyStreaming)
+				return false;
+			client.CurrentlyStreaming = currentlyStreaming;
+			return true;
+		}
+		/// <summary>
+		/// Stores the forced orientation, pushes it to the native server, and then rebuilds the
+		/// renderer for whichever stream is active using the adjusted rotation. The forced value
+		/// must be set on the connection first, because the compensation lookup reads it from
+		/// there.
+		/// </summary>
+		public unsafe void SetClientForcedOrientation(RFWinClientConnection clientConnection, RFServerWrapperDeviceOrientation forcedOrientation, RFServerWrapperCurrentlyStreaming currentlyStreaming) {
+			Debug.WriteLine("SetClientForcedOrientation " + forcedOrientation);
+			clientConnection.ForcedOrientation = (Int32)forcedOrientation;
+			RFServerSetClientForcedOrientation(server, clientConnection.Index, clientConnection.ForcedOrientation);
+			Debug.WriteLine("\tcurrent rotation: " + clientConnection.Rotation);
+			// With no forced orientation, the device's own rotation is used unchanged and
+			// ForcedRotation is left as it was.
+			Int32 rotation = clientConnection.Rotation;
+			if (clientConnection.ForcedOrientation != 0) {
+				Int32 compensation = GetCompensationWithClientAndForcedOrientation(clientConnection, forcedOrientation);
+				Debug.WriteLine("\tcompenstation: " + compensation);
+				// For example, a Rotation of 270 with a compensation of 180 gives 450, which the
+				// check below turns into 90.
+				clientConnection.ForcedRotation = clientConnection.Rotation + compensation;
+				// A single subtraction folds sums from 360 to 719 back into the 0 to 359 range.
+				if (clientConnection.ForcedRotation >= 360) {
+					clientConnection.ForcedRotation -= 360;
+				}
+				rotation = clientConnection.ForcedRotation;
+			}
+			
+			HWND__* mirroringRenderHwnd, videoRenderHwnd;
+			// Any value other than Mirroring is handled as video.
+			if (currentlyStreaming == RFServerWrapperCurrentlyStreaming.RFServerWrapperCurrentlyStreamingMirroring) {
+				// The classic (Direct3D 9) path hands back a window handle that is kept on the
+				// connection. The Direct3D 11 path goes through the manager's vtable and keeps no
+				// handle.
+				if (useClassicRenderer) {
+					// The alert is armed before the renderer is created, so the first rendered
+					// frame after the rebuild can be reported.
+					RFD3DRenderManagerSetAlertWhenMirroringRendererRendered(classicRenderManager, clientConnection.Index);
+					Debug.WriteLine("\tsending to mirroring renderer: "
+							 + "width = " + clientConnection.Width + ", "
+							 + "height = " + clientConnection.Height + ", "
+							 + "xInset = " + clientConnection.XInset + ", "
+							 + "yInset = " + clientConnection.YInset + ", "
+							 + "rotation = " + rotation);
+					// Creating a renderer for an index that already has one is how it gets rebuilt
+					// with new dimensions and rotation.
+					mirroringRenderHwnd = RFD3D9RendererGetHwnd(RFD3DRenderManagerCreateMirroringRenderer(classicRenderManager, clientConnection.Width, clientConnection.Height, clientConnection.XInset, clientConnection.YInset, rotation, clientConnection.Index));
+					clientConnection.MirroringHwnd = mirroringRenderHwnd;
+				} else {
+					renderManager->vptr.createMirroringRenderer(renderManager, clientConnection.Index, (UInt32)clientConnection.Width, (UInt32)clientConnection.Height, (UInt32)clientConnection.XInset, (UInt32)clientConnection.YInset, (UInt32)rotation);
+				}
+			} else { //  Assume Video.
+				if (useClassicRenderer) {
+					RFD3DRenderManagerSetAlertWhenVideoRendererRendered(classicRenderManager, clientConnection.Index);
+					Debug.WriteLine("\tsending to video renderer: "
+						 + "width = " + clientConnection.Width + ", "
+						 + "height = " + clientConnection.Height + ", "
+						 + "rotation = " + rotation);
+					videoRenderHwnd = RFD3D9RendererGetHwnd(RFD3DRenderManagerCreateVideoRenderer(classicRenderManager, clientConnection.Width, clientConnection.Height, rotation, clientConnection.Index));
+					clientConnection.VideoHwnd = videoRenderHwnd;
+				} else
+				{
+					// Unlike the mirroring call, this passes Width, 0, 0, YInset and the rotation
+					// in the size and inset slots.
+					renderManager->vptr.createVideoRenderer(renderManager, clientConnection.Index, (UInt32)clientConnection.Width, 0, 0, (UInt32)clientConnection.YInset, (UInt32)rotation);
+				}
+			}
+		}
+		
+		[return: MarshalAs(UnmanagedType.I1)]
+		public Boolean SetClientHasMirroringPixelBuffer(Int32 clientIndex, [MarshalAs(UnmanagedType.I1)] Boolean hasMirroringPixelBuffer) {
+			RFWinClientConnection client = GetClientWithIndex(clientIndex);
+			if (client == null)
+				return false;
+			if (client.MirroringHasPixelBuffer == hasMirroringPixelBuffer)
+				return false;
+			client.MirroringHasPixelBuffer = hasMirroringPixelBuffer;
+			return true;
+		}
+		[return: MarshalAs(UnmanagedType.I1)]
+		public Boolean SetClientHasVideoPixelBuffer(Int32 clientIndex, [MarshalAs(UnmanagedType.I1)] Boolean hasVideoPixelBuffer) {
+			RFWinClientConnection client = GetClientWithIndex(clientIndex);
+			if (client == null)
+				return false;
+			if (client.VideoHasPixelBuffer == hasVideoPixelBuffer)
+				return false;
+			client.VideoHasPixelBuffer = hasVideoPixelBuffer;
+			return true;
+		}
+		public unsafe void SetDeviceStartupVisibility(Int32 clientIndex, RFServerWrapperDeviceStartupVisibility visibility) {
+			RFServerSetClientStartupVisibility(server, clientIndex, (_RFDeviceStartupVisibility)visibility);
+		}
+		public void SetEnableDecodedFrameLogging([MarshalAs(UnmanagedType.I1)] Boolean enable) {
+			Debug.WriteLine("SetEnableDecodedFrameLogging");
+			enableDecodedFrameLogging = enable;
+		}
+		public unsafe void SetMaxClients(Int32 maxClients) {
+			RFServerSetMaxClients(server, maxClients);
+		}
+		public void SetNativeCallback(IRFServerWrapperCallback callback) {
+			this.callback = callback;
+		}
+		public unsafe void SetPassword(String password) {
+			broadcastPassword = password;
+			IntPtr cPassword = Marshal.StringToHGlobalAnsi(password);
+			SByte* cPasswordCString = (SByte*)cPassword.ToPointer();
+			RFServerSetPassword(server, SQStringWithCString(cPasswordCString, 0u));
+		}
+		/// <summary>
+		/// Records the flag and turns off the on-screen watermark on whichever renderer is active.
+		/// It also clears the recording watermark by passing a null image with zero size.
+		/// </summary>
+		public unsafe void SetPRD() {
+			this.prd = true;
+			if (useClassicRenderer) {
+				RFD3DRenderManagerSetShowWatermark(classicRenderManager, false);
+			} else {
+				this.renderManager->vptr.setShowWatermark(renderManager, false);
+			}
+			RFServerRecordingSetWatermark(server, null, 0, 0);
+		}
+		public unsafe void SetRoundRobin([MarshalAs(UnmanagedType.I1)] Boolean enable) {
+			RFServerSetRoundRobin(server, enable);
+		}
+		public unsafe void SetUseExternalVideoPlayer([MarshalAs(UnmanagedType.I1)] Boolean enable) {
+			RFServerSetUseExternalVideoPlayer(server, enable);
+		}
+		public unsafe void SetValueInKVStore(String key, String value, [MarshalAs(UnmanagedType.I1)] Boolean useSecure, [MarshalAs(UnmanagedType.I1)] Boolean deferPersist) {
+			var encodedKey = CreateSqStringFromManaged(key);
+			var encodedValue = CreateSqStringFromManaged(value);
+			RFServerStoreValueInKVStore(server, encodedKey, encodedValue, useSecure, deferPersist);
+		}
+		public unsafe void SetVideoPlaybackMode(RFServerWrapperVideoPlaybackMode mode) {
+			RFServerSetVideoPlaybackMode(server, (_RFServerVideoPlaybackMode)mode);
+		}
+		public unsafe void SetVoiceOverVolume(Double volume) {
+			RFWindowsMicrophoneCaptureSetVolume(microphoneRecorder, volume);
+		}
+		public unsafe void StartRecordingVoiceOver(String id) {
+			IntPtr cId = Marshal.StringToHGlobalAnsi(id);
+			_SQString* cIdStr = SQStringWithCString((SByte*)cId.ToPointer(), 0u);
+			RFWindowsMicrophoneCaptureSetSelectedDevice(microphoneRecorder, cIdStr);
+			SQObjectRelease(cIdStr);
+			RFServerAddLocalAudioClient(server, RFWindowsMicrophoneCaptureGetLocalConnection(microphoneRecorder));
+		}
+		public unsafe void StopRecordingVoiceOver() {
+			RFServerRemoveLocalAudioClient(server);
+		}
+		public unsafe void ToggleCameraRecording([MarshalAs(UnmanagedType.I1)] Boolean enable) {
+			if (enable)
+				RFServerAddLocalCameraClient(server, RFWindowsCameraCaptureGetLocalConnection(cameraCaptureMethod));
+			else
+				RFServerRemoveLocalCameraClient(server);
+		}
+		public unsafe void UpdateRemoteDisplayQuickConnectCode(String quickConnectCode) {
+			IntPtr cQuickConnectCode = Marshal.StringToHGlobalAnsi(quickConnectCode);
+			_SQString* quickConnectCodeStr = SQStringWithCString((SByte*)cQuickConnectCode.ToPointer(), 0u);
+			// The field is copied into a local and checked, so nothing is sent while no native
+			// server exists.
+			_RFServer* server = this.server;
+			if (server != null)
+				RFServerSetRemoteDisplayQuickConnectCode(server, quickConnectCodeStr);
+		}
+		public unsafe void DisableRecordingWatermarking() {
+			RFServerRecordingSetWatermark(server, null, 0, 0);
+		}
+		/// <summary>
+		/// Starts a recording with empty strings for all three user-info fields.
+		/// </summary>
+		public void StartRecordingClient(Int32 clientIndex, [MarshalAs(UnmanagedType.I1)] Boolean shouldShowFrame) {
+			String s = "";
+			StartRecordingClientWithUserInfo(clientIndex, shouldShowFrame, s, s, s);
+		}
+		public unsafe void StopRecordingClient(Int32 clientIndex) {
+			// Both flags are passed as true whenever a single client's recording is stopped.
+			RFServerRecordingStopClient(server, true, true, clientIndex);
+		}
+		public unsafe void UnpairRemote(Int32 remoteId) {
+			RFServerUnpairDevice(server, remoteId);
+		}
+		public unsafe void SetRecordingBackgroundColor(Int32 r, Int32 g, Int32 b) {
+			RFServerRecordingSetBackgroundColor(server, r, g, b);
+		}
+		public unsafe UInt32 validDeviceTypesForClient(Int32 clientIndex) {
+			return (UInt32)RFServerGetValidDeviceTypes(server, clientIndex);
+		}
+		[return: MarshalAs(UnmanagedType.I1)]
+		public unsafe Boolean IsDirectorConnected() {
+			return RFServerHasDirectorConnection(server);
+		}
+		public unsafe Int32 NumberOfStudentsConnected() {
+			return RFServerUpdateStudentDevicesCount(server);
+		}
+		public unsafe String GetConnectedDirectorName() {
+			_SQString* name = RFServerGetConnectedDirectorName(server);
+			String directorName = null;
+			// A null native name maps to a null result, not an empty string.
+			if (name != null) {
+				// The buffer is sized at four bytes per character of the native string, which
+				// leaves room for the wide-character copy and its terminator.
+				Char* str = (Char*)malloc((UInt32)(SQStringGetLength(name) * 4));
+				SQStringToWChar(name, str, 2048);
+				directorName = new String(str);
+				free(str);
+			}
+
+			return directorName;
+		}
+		public unsafe List<RFRemoteDevice> GetPairedRemotesList() {
+			List<RFRemoteDevice> list = new List<RFRemoteDevice>();
+			// A missing dictionary gives back an empty list. Each entry's value is itself a
+			// dictionary that is wrapped as one remote device.
+			_SQDictionary* d = RFServerGetPairedRemotes(server);
+			if (d != null) {
+				Int32 count = (Int32)SQDictionaryCount(d);
+				for (Int32 i = 0; i < count; i++) {
+					void* key = SQDictionaryKeyAtIndex(d, (UInt32)i);
+					RFRemoteDevice device = new RFRemoteDevice((_SQDictionary*)SQDictionaryObjectForKey(d, key));
+					list.Add(device);
+				}
+			}
+
+			return list;
+		}
+		/// <summary>
+		/// Keeps at most one frame per client index. A later call replaces the earlier frame.
+		/// </summary>
+		public void AddFrameToFrameDictionary(Int32 clientIndex, String frame) {
+			if (!clientFrameDicitonary.ContainsKey(clientIndex)) {
+				clientFrameDicitonary.Add(clientIndex, frame);
+			} else {
+				clientFrameDicitonary.Remove(clientIndex);
+				clientFrameDicitonary.Add(clientIndex, frame);
+			}
+		}
+
+		/// <summary>
+		/// The classic manager keeps separate mirroring and video renderers per index and both are
+		/// destroyed. The Direct3D 11 manager frees a client with one call.
+		/// </summary>
+		public unsafe void RendererDestroy(Int32 clientIndex) {
+			if (useClassicRenderer) {
+				RFD3DRenderManagerDestroyMirroringRenderer(classicRenderManager, clientIndex);
+				RFD3DRenderManagerDestroyVideoRenderer(classicRenderManager, clientIndex);
+			} else {
+				renderManager->vptr.destroyRenderer(renderManager, clientIndex);
+			}
+		}
+
+		public unsafe void RendererDumpDirectX() {
+			if (!useClassicRenderer) {
+				renderManager->vptr.dumpDirectX11Data(renderManager);
+			}
+		}
+
+		/// <summary>
+		/// Lock and unlock do nothing for the Direct3D 11 renderer. When they are used, they should
+		/// be called in pairs around access to the classic renderer.
+		/// </summary>
+		public unsafe void RendererLock(RFWinClientConnection clientConnection) {
+			if (useClassicRenderer) {
+				RFD3DRenderManagerLockRenderer(classicRenderManager, clientConnection.Index);
+			}
+		}
+		/// <summary>
+		/// The classic renderer has a single update call, which both the mirroring and the video
+		/// rebuild paths use.
+		/// </summary>
+		public unsafe void RendererMirroringForceRebuild(Int32 clientIndex) {
+			if (useClassicRenderer) {
+				RFD3DRenderManagerUpdateRenderer(classicRenderManager, clientIndex);
+			} else {
+				renderManager->vptr.forceRebuildMirroringRenderer(renderManager, clientIndex);
+			}
+		}
+		[return: MarshalAs(UnmanagedType.I1)]
+		public unsafe Boolean RendererMirroringGetBackBufferDirty(RFWinClientConnection clientConnection) {
+			if (useClassicRenderer) {
+				// Only the classic renderer tracks a dirty back buffer, and a native value of 1
+				// means dirty. The Direct3D 11 renderer always reports false.
+				return RFD3DRenderManagerGetMirroringBackBufferDirty(classicRenderManager, clientConnection.Index) == 1 ? true : false;
+			}
+			return false;
+		}
+		[return: MarshalAs(UnmanagedType.I1)]
+		public unsafe Boolean RendererMirroringRender(Int32 clientIndex) {
+			if (!useClassicRenderer) {
+				// The Direct3D 11 calls return HRESULT-style codes, where any non-negative value
+				// is success. The classic renderer draws on its own, so these methods report false
+				// for it.
+				return renderManager->vptr.renderMirroringRenderer(renderManager, clientIndex) >= 0 ? true : false;
+			}
+			return false;
+		}
+		public unsafe void RendererMirroringRequestRender(RFWinClientConnection clientConnection) {
+			if (useClassicRenderer) {
+				RFD3DRenderManagerRequestMirroringRender(classicRenderManager, clientConnection.Index);
+			}
+		}
+		[return: MarshalAs(UnmanagedType.I1)]
+		public unsafe Boolean RendererMirroringSetDimensions(Int32 clientIndex, Int32 width, Int32 height, Int32 xInset, Int32 yInset, Int32 rotation) {
+			// The classic path does not report failure, so it always returns true. Only the
+			// Direct3D 11 path can return false.
+			if (useClassicRenderer) {
+				RFD3DRenderManagerCreateMirroringRenderer(classicRenderManager, width, height, xInset, yInset, rotation, clientIndex);
+			} else { 
+				if (renderManager->vptr.createMirroringRenderer(renderManager, clientIndex, (UInt32)width, (UInt32)height, (UInt32)xInset, (UInt32)yInset, (UInt32)rotation) < 0) {
+					return false;
+				}
+			}
+
+			return true;
+		}
+		[return: MarshalAs(UnmanagedType.I1)]
+		public unsafe Boolean RendererMirroringSetWindowSize(Int32 clientIndex, Int32 width, Int32 height) {
+			if (!useClassicRenderer) {
+				return renderManager->vptr.updateMirroringRendererWindowSize(renderManager, clientIndex, (UInt32)width, (UInt32)height) >= 0 ? true : false;
+			}
+			return false;
+		}
+		public unsafe void RendererUnlock(RFWinClientConnection clientConnection) {
+			if (useClassicRenderer) {
+				RFD3DRenderManagerUnlockRenderer(classicRenderManager, clientConnection.Index);
+			}
+		}
+		public unsafe void RendererUpdate(Int32 clientIndex) {
+			if (useClassicRenderer) {
+				RFD3DRenderManagerUpdateRenderer(classicRenderManager, clientIndex);
+			}
+		}
+		public unsafe void RendererVideoForceRebuild(Int32 clientIndex) {
+			if (useClassicRenderer) {
+				RFD3DRenderManagerUpdateRenderer(classicRenderManager, clientIndex);
+			} else {
+				renderManager->vptr.forceRebuildVideoRenderer(renderManager, clientIndex);
+			}
+		}
+		[return: MarshalAs(UnmanagedType.I1)]
+		public unsafe Boolean RendererVideoGetBackBufferDirty(RFWinClientConnection clientConnection) {
+			if (useClassicRenderer) {
+				return RFD3DRenderManagerGetVideoBackBufferDirty(classicRenderManager, clientConnection.Index) == 1 ? true : false;
+			}
+			return false;
+		}
+		[return: MarshalAs(UnmanagedType.I1)]
+		public unsafe Boolean RendererVideoRender(Int32 clientIndex) {
+			if (!useClassicRenderer) {
+				return renderManager->vptr.renderVideoRenderer(renderManager, clientIndex) >= 0 ? true : false;
+			}
+			return false;
+		}
+		public unsafe void RendererVideoRequestRender(RFWinClientConnection clientConnection) {
+			if (useClassicRenderer) {
+				RFD3DRenderManagerRequestVideoRender(classicRenderManager, clientConnection.Index);
+			}
+		}
+		[return: MarshalAs(UnmanagedType.I1)]
+		public unsafe Boolean RendererVideoSetDimensions(Int32 clientIndex, Int32 width, Int32 height, Int32 xInset, Int32 yInset, Int32 rotation) {
+			// The classic video renderer takes no insets, so xInset and yInset only reach the
+			// Direct3D 11 renderer.
+			if (useClassicRenderer) {
+                RFD3DRenderManagerCreateVideoRenderer(classicRenderManager, width, height, rotation, clientIndex);
+            } else {
+				if (renderManager->vptr.createVideoRenderer(renderManager, clientIndex, (UInt32)width, (UInt32)height, (UInt32)xInset, (UInt32)yInset, (UInt32)rotation) < 0) {
+					return false;
+				}
+			}
+
+			return true;
+		}
+		[return: MarshalAs(UnmanagedType.I1)]
+		public unsafe Boolean RendererVideoSetWindowSize(Int32 clientIndex, Int32 width, Int32 height) {
+			if (!useClassicRenderer) {
+				return renderManager->vptr.updateVideoRendererWindowSize(renderManager, clientIndex, (UInt32)width, (UInt32)height) >= 0 ? true : false;
+			}
+			return false;
+		}
+		/// <summary>
+		/// The client list starts null, so lookups return null until a list is assigned.
+		/// </summary>
+		public RFServerWrapper() {
+			clients = null;
+			clientFrameDicitonary = new Dictionary<Int32, String>();
+		}
+	}
+}
