@@ -309,7 +309,7 @@ internal partial class Module1 {
         RFWinClientConnection theClient = serverWrapper.GetClientWithIndex(clientIndex);
         // The disconnect callback fires even when no client was found, with only the index.
         if (theClient != null) {
-            int theId = theClient.Id;
+            string theId = theClient.Id;
             serverWrapper.clients.Remove(theClient);
         }
         // Fire the server callback

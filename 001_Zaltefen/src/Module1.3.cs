@@ -257,7 +257,7 @@ internal partial class Module1 {
 
     internal static unsafe void OnRecorderProgress(_RFServer* server, ulong written, ulong total, void* context) {
         GCHandle handle = GCHandle.FromIntPtr(new IntPtr(context));
-        ((RFServerWrapper.RFServerWrapper)handle.Target).GetNativeCallback().RFServerWrapperRecorderProgress((uint)written, (uint)total);
+        ((RFServerWrapper.RFServerWrapper)handle.Target).GetNativeCallback().RFServerWrapperRecorderProgress(written, total);
     }
 
     internal static unsafe void OnRemoteAuthorization(_RFServer* server, _SQString* remoteName, int remoteId, void* context) {

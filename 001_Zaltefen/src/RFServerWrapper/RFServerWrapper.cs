@@ -3,7 +3,10 @@ using Zaltefen;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
+using System.Reflection;
 using System.Runtime.InteropServices;
+using QRCoder;
 using static Module1;
 
 namespace RFServerWrapper {
@@ -41,7 +44,7 @@ namespace RFServerWrapper {
 			RFServerClassHubSetHideIntroWindow(server, hide);
 		}
 		public unsafe void DenyRemotePairing(Int32 remoteId) {
-			RFServerDenyRemotePairing(server);
+			RFServerDenyRemotePairing(server, remoteId);
 		}
 		[return: MarshalAs(UnmanagedType.I1)]
 		public unsafe Boolean DoesClientHaveMirroringConnection(Int32 clientIndex) {
@@ -440,9 +443,8 @@ namespace RFServerWrapper {
 					clientConnection.VideoHwnd = videoRenderHwnd;
 				} else
 				{
-					// Unlike the mirroring call, this passes Width, 0, 0, YInset and the rotation
-					// in the size and inset slots.
-					renderManager->vptr.createVideoRenderer(renderManager, clientConnection.Index, (UInt32)clientConnection.Width, 0, 0, (UInt32)clientConnection.YInset, (UInt32)rotation);
+					// The video renderer takes no insets.
+					renderManager->vptr.createVideoRenderer(renderManager, clientConnection.Index, (UInt32)clientConnection.Width, (UInt32)clientConnection.Height, 0, 0, (UInt32)rotation);
 				}
 			}
 		}
@@ -754,6 +756,286 @@ namespace RFServerWrapper {
 				return renderManager->vptr.updateVideoRendererWindowSize(renderManager, clientIndex, (UInt32)width, (UInt32)height) >= 0 ? true : false;
 			}
 			return false;
+		}
+		/// <summary>
+		/// Creates the engine's server, which keeps its key-value store and log in the program's
+		/// folder of the user's roaming or local application data, the chosen render manager and the capture objects, and registers
+		/// the Module1 callbacks with this wrapper as their context.
+		/// </summary>
+		public unsafe void Setup([MarshalAs(UnmanagedType.I1)] Boolean useRoamingFolder, [MarshalAs(UnmanagedType.I1)] Boolean useClassicRenderer) {
+			this.useClassicRenderer = useClassicRenderer;
+			clients = new List<RFWinClientConnection>();
+			voidContextHandle = GCHandle.Alloc(this);
+			void* context = GCHandle.ToIntPtr(voidContextHandle).ToPointer();
+			// The program's own folder, named after its product, which also holds its log.
+			Assembly program = Assembly.GetEntryAssembly() ?? typeof(RFServerWrapper).Assembly;
+			AssemblyProductAttribute product = program.GetCustomAttribute<AssemblyProductAttribute>();
+			String productName = product != null ? product.Product : program.GetName().Name;
+			String folder = Path.Combine(Environment.GetFolderPath(useRoamingFolder ? Environment.SpecialFolder.ApplicationData : Environment.SpecialFolder.LocalApplicationData), "Zaltefen", productName);
+			Directory.CreateDirectory(folder);
+			IntPtr cLog = Marshal.StringToHGlobalAnsi(Path.Combine(folder, productName + ".log"));
+			SQLogSetPath((SByte*)cLog.ToPointer());
+			Marshal.FreeHGlobal(cLog);
+			IntPtr cFolder = Marshal.StringToHGlobalAnsi(folder);
+			server = RFServerCreate((SByte*)cFolder.ToPointer());
+			Marshal.FreeHGlobal(cFolder);
+
+			_RFServerCallbacks callbacks = default(_RFServerCallbacks);
+			callbacks.serverWillStart = &OnServerWillStart;
+			callbacks.serverStarted = &HandleServerStarted;
+			callbacks.serverWillStop = &OnServerWillStop;
+			callbacks.serverStopped = &HandleServerStopped;
+			callbacks.clientConnected = &HandleClientConnected;
+			callbacks.clientDisconnected = &HandleClientDisconnected;
+			callbacks.clientVisibilityRequest = &HandleClientVisibilityRequest;
+			callbacks.showOnscreenCode = &HandleShowOnscreenCode;
+			callbacks.hideOnscreenCode = &HandleHideOnscreenCode;
+			callbacks.networkListUpdated = &HandleNetworkListUpdated;
+			callbacks.audioDataReceived = &OnAudioDataReceived;
+			callbacks.audioClientSetup = &HandleAudioClientSetup;
+			callbacks.audioClientTeardown = &HandleAudioClientTeardown;
+			callbacks.audioSongInfo = &HandleAudioSongInfo;
+			callbacks.mirroringSetClientFrame = &OnMirroringSetClientFrame;
+			callbacks.mirroringPixelBuffer = &OnMirroringPixelBuffer;
+			callbacks.mirroringBlankClient = &HandleMirroringBlankClient;
+			callbacks.mirroringDisableClient = &OnMirroringDisableClient;
+			callbacks.videoSetClientFrame = &OnVideoDidSetClientFrame;
+			callbacks.videoPixelBuffer = &OnVideoPixelBuffer;
+			callbacks.videoJpeg = &OnVideoHasJpegForClient;
+			callbacks.videoChangeState = &OnVideoDidChangeState;
+			callbacks.videoSeek = &OnVideoDidSeek;
+			callbacks.videoProgress = &OnVideoProgress;
+			callbacks.videoDisableClient = &OnVideoDidDisableClient;
+			callbacks.videoPlaybackDuration = &GetVideoPlaybackDuration;
+			callbacks.videoPlaybackLoaded = &OnVideoPlaybackLoaded;
+			callbacks.videoPlaybackPosition = &GetVideoPlaybackPosition;
+			callbacks.videoPlaybackRate = &GetVideoPlaybackRate;
+			callbacks.videoPlaybackSetPosition = &SetVideoPlaybackPosition;
+			callbacks.videoPlaybackSetRate = &SetVideoPlaybackRate;
+			callbacks.videoPlaybackSetVolume = &SetVideoPlaybackVolume;
+			callbacks.videoPlaybackVolume = &GetVideoPlaybackVolume;
+			callbacks.videoPlaybackWantsToPlay = &OnVideoPlaybackWantsToPlay;
+			callbacks.videoPlaybackWantsToStop = &OnVideoPlaybackWantsToStop;
+			callbacks.recorderChangedState = &OnRecorderChangedState;
+			callbacks.recorderFileReady = &OnRecorderFileReady;
+			callbacks.recorderProgress = &OnRecorderProgress;
+			callbacks.remoteAuthorization = &OnRemoteAuthorization;
+			callbacks.remoteDeviceUpdate = &OnRemoteDeviceUpdate;
+			callbacks.remoteDidConnect = &OnRemoteDidConnect;
+			callbacks.remoteDidDisconnect = &OnRemoteDidDisconnect;
+			callbacks.remoteLayoutUpdate = &OnRemoteLayoutUpdate;
+			RFServerSetCallbacks(server, &callbacks, context);
+
+			if (useClassicRenderer)
+				classicRenderManager = RFD3DRenderManagerCreate(&OnBackBufferRefresh, &OnRendererHasRendered, context);
+			else
+				renderManager = RFD3DWin78RenderManagerCreate();
+			cameraCaptureMethod = RFWindowsCameraCaptureCreate(&StartCameraCaptureOnConnect, &StopCameraCaptureOnDisconnect, &OnSystemDeviceStateChanged, context);
+			microphoneRecorder = RFWindowsMicrophoneCaptureCreate(&RFWindowsLocalAudioConnectionStart, &RFWindowsLocalAudioConnectionStop, &OnAudioInputDeviceUpdated, context);
+			displayCapture = RFLocalDisplayConnectionCreate();
+		}
+		/// <summary>
+		/// Makes this receiver the one that devices find.
+		/// </summary>
+		public unsafe void RegisterInstance() {
+			RFServerRegisterInstance(server);
+		}
+		public unsafe void StartRecordingClientWithUserInfo(Int32 clientIndex, [MarshalAs(UnmanagedType.I1)] Boolean shouldShowFrame, String encodingType, String streamEndpoint, String streamName) {
+			RFServerRecordingStartClient(server, clientIndex, shouldShowFrame, CreateSqStringFromManaged(encodingType), CreateSqStringFromManaged(streamEndpoint), CreateSqStringFromManaged(streamName));
+		}
+		public unsafe void SetRecordingProperties(Int32 recordingMode, Int32 recordingQuality, Int32 captureWidth, Int32 captureHeight, Single captureFrameRate, Int32 recordingResolution, Int32 streamingMode, Int32 streamingQuality) {
+			RFServerRecordingSetProperties(server, recordingMode, recordingQuality, captureWidth, captureHeight, captureFrameRate, recordingResolution, streamingMode, streamingQuality);
+		}
+		/// <summary>
+		/// Returns the client's last frame as an image file, or null when it has sent none.
+		/// </summary>
+		public unsafe Byte[] TakeScreenshot(Int32 clientIndex) {
+			Byte* data;
+			UInt32 size;
+			if (!RFServerTakeScreenshot(server, clientIndex, &data, &size))
+				return null;
+			Byte[] image = new Byte[size];
+			Marshal.Copy(new IntPtr(data), image, 0, (Int32)size);
+			free(data);
+			return image;
+		}
+		[return: MarshalAs(UnmanagedType.I1)]
+		public unsafe Boolean ValidateLicenseKey(String license) {
+			return RFServerValidateLicenseKey(server, CreateSqStringFromManaged(license));
+		}
+		[return: MarshalAs(UnmanagedType.I1)]
+		public unsafe Boolean CanMigrateFromRF2() {
+			return RFServerCanMigrateFromRF2(server);
+		}
+		public unsafe void MigrateFromRF2() {
+			RFServerMigrateFromRF2(server);
+		}
+		/// <summary>
+		/// Shares this computer's screen with the devices, or stops sharing it.
+		/// </summary>
+		public unsafe void ToggleDisplayCapture([MarshalAs(UnmanagedType.I1)] Boolean enable) {
+			if (enable)
+				RFServerAddLocalDisplayClient(server, displayCapture);
+			else
+				RFServerRemoveLocalDisplayClient(server);
+			DisplayCaptureEnabled = enable;
+			callback.RFServerWrapperDisplayCaptureToggled(enable);
+		}
+		/// <summary>
+		/// Places each device window within the given screens; the result is in each bestRect.
+		/// </summary>
+		public unsafe void ComputeLayouts(List<RFWinLayoutDevice> devices, List<RFWinLayoutScreen> screens, [MarshalAs(UnmanagedType.I1)] Boolean forceArrange) {
+			_RFLayoutDevice[] layout = new _RFLayoutDevice[devices.Count];
+			RFWinLayoutRect[] screenRects = new RFWinLayoutRect[screens.Count];
+			for (Int32 i = 0; i < screens.Count; i++)
+				screenRects[i] = screens[i].rect;
+			for (Int32 i = 0; i < devices.Count; i++) {
+				layout[i].currentRect = devices[i].currentRect;
+				layout[i].desiredRect = devices[i].desiredRect;
+				layout[i].bestRect = devices[i].bestRect;
+				layout[i].screen = screens.IndexOf(devices[i].screen);
+				layout[i].scaleMode = (Int32)devices[i].scaleMode;
+				layout[i].emphasizeFactor = devices[i].emphasizeFactor;
+				layout[i].fixedScale = devices[i].fixedScale;
+				layout[i].fixedTopSpace = devices[i].fixedTopSpace;
+			}
+			fixed (_RFLayoutDevice* d = layout)
+			fixed (RFWinLayoutRect* s = screenRects)
+				RFLayoutCompute(d, layout.Length, s, screenRects.Length, forceArrange);
+			for (Int32 i = 0; i < devices.Count; i++)
+				devices[i].bestRect = layout[i].bestRect;
+		}
+		/// <summary>
+		/// Reads an engine dictionary whose keys are ids and whose values are dictionaries of strings.
+		/// </summary>
+		internal static unsafe List<KeyValuePair<String, Dictionary<String, String>>> ReadDictionary(_SQDictionary* d) {
+			List<KeyValuePair<String, Dictionary<String, String>>> entries = new List<KeyValuePair<String, Dictionary<String, String>>>();
+			for (UInt32 i = 0; i < SQDictionaryCount(d); i++) {
+				void* key = SQDictionaryKeyAtIndex(d, i);
+				_SQDictionary* info = (_SQDictionary*)SQDictionaryObjectForKey(d, key);
+				Dictionary<String, String> values = new Dictionary<String, String>();
+				for (UInt32 j = 0; j < SQDictionaryCount(info); j++) {
+					void* name = SQDictionaryKeyAtIndex(info, j);
+					values[ConvertSqStringToManaged((_SQString*)name)] = ConvertSqStringToManaged((_SQString*)SQDictionaryObjectForKey(info, name));
+				}
+				entries.Add(new KeyValuePair<String, Dictionary<String, String>>(ConvertSqStringToManaged((_SQString*)key), values));
+			}
+			SQObjectRelease(d);
+			return entries;
+		}
+		public unsafe List<RFWinAudioInputDevice> GetAudioInputDevices() {
+			RFWinAudioInputPopulateTheDevices();
+			return ReadDictionary(RFWindowsMicrophoneCaptureCopyDevices(microphoneRecorder)).ConvertAll(d => new RFWinAudioInputDevice(d.Key, d.Value["name"], d.Value["selected"] == "1", 0));
+		}
+		public unsafe List<RFWinWebcamDevice> GetWebcamDevices() {
+			return ReadDictionary(RFWindowsCameraCaptureCopyDevices(cameraCaptureMethod)).ConvertAll(d => new RFWinWebcamDevice(d.Key, d.Value["name"], d.Value["selected"] == "1", 0));
+		}
+		public unsafe List<RFWinNetworkInterface> GetNetworkInterfaces() {
+			return ReadDictionary(RFServerCopyNetworkInterfaces(server)).ConvertAll(d => new RFWinNetworkInterface(d.Key, d.Value["name"], d.Value["included"] == "1", d.Value["priority"] == "1"));
+		}
+		/// <summary>
+		/// Either list may be null, which counts as empty.
+		/// </summary>
+		public unsafe void SetNetworkInterfaces(List<RFWinNetworkInterface> enabledInterfaces, List<RFWinNetworkInterface> preferredInterfaces) {
+			String enabled = enabledInterfaces == null ? "" : String.Join("\n", enabledInterfaces.ConvertAll(n => n.Id).ToArray());
+			String preferred = preferredInterfaces == null ? "" : String.Join("\n", preferredInterfaces.ConvertAll(n => n.Id).ToArray());
+			RFServerSetNetworkInterfaces(server, CreateSqStringFromManaged(enabled), CreateSqStringFromManaged(preferred));
+		}
+		/// <summary>
+		/// One dictionary for each client, with its index under "id" and the engine's counts.
+		/// </summary>
+		public unsafe List<Dictionary<String, Int32>> GetPreCacheStatus() {
+			return ReadDictionary(RFServerCopyPreCacheStatus(server)).ConvertAll(d => {
+				Dictionary<String, Int32> status = new Dictionary<String, Int32>();
+				status["id"] = Int32.Parse(d.Key);
+				foreach (KeyValuePair<String, String> value in d.Value)
+					status[value.Key] = Int32.Parse(value.Value);
+				return status;
+			});
+		}
+		/// <summary>
+		/// A QR code of the quick connect code, eight pixels a module, as 32-bit BGR pixels.
+		/// </summary>
+		public void GetQuickConnectQRPixels(ref Byte[] pixels, ref Int32 width, ref Int32 height) {
+			const Int32 scale = 8;
+			using (QRCodeGenerator generator = new QRCodeGenerator())
+			using (QRCodeData code = generator.CreateQrCode(GetQuickConnectCode(), QRCodeGenerator.ECCLevel.M)) {
+				width = height = code.ModuleMatrix.Count * scale;
+				pixels = new Byte[width * height * 4];
+				for (Int32 i = 0; i < width * height; i++) {
+					Byte shade = code.ModuleMatrix[i / width / scale][i % width / scale] ? (Byte)0 : (Byte)255;
+					pixels[i * 4] = pixels[i * 4 + 1] = pixels[i * 4 + 2] = shade;
+				}
+			}
+		}
+		public unsafe void RendererMirroringGetBackBuffer(Int32 clientIndex, ref IntPtr surfaceHandle) {
+			surfaceHandle = useClassicRenderer ? RFD3DRenderManagerGetBackBuffer(classicRenderManager, clientIndex, false) : RFD3DWin78RenderManagerGetBackBuffer(renderManager, clientIndex, false);
+		}
+		public unsafe void RendererVideoGetBackBuffer(Int32 clientIndex, ref IntPtr surfaceHandle) {
+			surfaceHandle = useClassicRenderer ? RFD3DRenderManagerGetBackBuffer(classicRenderManager, clientIndex, true) : RFD3DWin78RenderManagerGetBackBuffer(renderManager, clientIndex, true);
+		}
+		/// <summary>
+		/// Tells the renderer which screen point it is shown at, so it can draw on that screen's
+		/// adapter. False when the client has no such renderer.
+		/// </summary>
+		[return: MarshalAs(UnmanagedType.I1)]
+		public unsafe Boolean RendererMirroringSetAdapterPoint(Int32 clientIndex, Int32 x, Int32 y) {
+			return useClassicRenderer ? RFD3DRenderManagerSetAdapterPoint(classicRenderManager, clientIndex, false, x, y) : RFD3DWin78RenderManagerSetAdapterPoint(renderManager, clientIndex, false, x, y);
+		}
+		[return: MarshalAs(UnmanagedType.I1)]
+		public unsafe Boolean RendererVideoSetAdapterPoint(Int32 clientIndex, Int32 x, Int32 y) {
+			return useClassicRenderer ? RFD3DRenderManagerSetAdapterPoint(classicRenderManager, clientIndex, true, x, y) : RFD3DWin78RenderManagerSetAdapterPoint(renderManager, clientIndex, true, x, y);
+		}
+		public unsafe void SetAlwaysOnTop([MarshalAs(UnmanagedType.I1)] Boolean alwaysOnTop) {
+			RFServerSetAlwaysOnTop(server, alwaysOnTop);
+		}
+		public unsafe void SetShowClientName(Int32 showClientName) {
+			RFServerSetShowClientName(server, showClientName);
+		}
+		/// <summary>
+		/// Takes the program's scaling choice as its number.
+		/// </summary>
+		public unsafe void SetDefaultScaling(Enum scaling) {
+			RFServerSetDefaultScaling(server, Convert.ToInt32(scaling));
+		}
+		public unsafe void SetDefaultIsFullscreen([MarshalAs(UnmanagedType.I1)] Boolean isFullscreen) {
+			RFServerSetDefaultIsFullscreen(server, isFullscreen);
+		}
+		public unsafe void SetShowFrame([MarshalAs(UnmanagedType.I1)] Boolean showFrame) {
+			RFServerSetShowFrame(server, showFrame);
+		}
+		public unsafe void SetUseDesktopForFullscreenBackground([MarshalAs(UnmanagedType.I1)] Boolean useDesktop) {
+			RFServerSetUseDesktopForFullscreenBackground(server, useDesktop);
+		}
+		public unsafe void SetLaunchAtLogin([MarshalAs(UnmanagedType.I1)] Boolean launchAtLogin) {
+			RFServerSetLaunchAtLogin(server, launchAtLogin);
+		}
+		public unsafe void SetShowQuickConnectWindow([MarshalAs(UnmanagedType.I1)] Boolean show) {
+			RFServerSetShowQuickConnectWindow(server, show);
+		}
+		public unsafe void SetDeviceStartupVisibilityMode(RFServerWrapperDeviceStartupVisibility visibility) {
+			RFServerSetDeviceStartupVisibilityMode(server, (_RFDeviceStartupVisibility)visibility);
+		}
+		public unsafe void SetDisableAirPlay([MarshalAs(UnmanagedType.I1)] Boolean disable) {
+			RFServerSetDisableAirPlay(server, disable);
+		}
+		public unsafe void SetDisableChromecast([MarshalAs(UnmanagedType.I1)] Boolean disable) {
+			RFServerSetDisableChromecast(server, disable);
+		}
+		public unsafe void SetDisableMiracast([MarshalAs(UnmanagedType.I1)] Boolean disable) {
+			RFServerSetDisableMiracast(server, disable);
+		}
+		public unsafe void SetEnableReflectorRemoteBroadcast([MarshalAs(UnmanagedType.I1)] Boolean enable) {
+			RFServerSetEnableRemoteBroadcast(server, enable);
+		}
+		public unsafe void SetEnableReflectorStudentBroadcast([MarshalAs(UnmanagedType.I1)] Boolean enable) {
+			RFServerSetEnableStudentBroadcast(server, enable);
+		}
+		public unsafe void SetOptimizeMode(RFServerWrapperOptimizeMode optimizeMode) {
+			RFServerSetOptimizeMode(server, (Int32)optimizeMode);
+		}
+		public unsafe void SetPasswordMode(RFServerWrapperPasswordMode passwordMode) {
+			RFServerSetPasswordMode(server, (Int32)passwordMode);
 		}
 		/// <summary>
 		/// The client list starts null, so lookups return null until a list is assigned.
