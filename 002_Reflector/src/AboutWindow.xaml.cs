@@ -17,12 +17,12 @@ namespace Reflector
         {
             InitializeComponent();
 
-            Icon = ReflectorTeacher.App.GetIcon();
+            Icon = App.GetIcon();
 
             // The resource string holds a "%@" placeholder, which is replaced by the product name.
             this.Title = Properties.Resources.AboutReflector.Replace("%@", "Reflector Teacher");
 
-            this.IconImage.Source = ReflectorTeacher.App.GetIcon();
+            this.IconImage.Source = App.GetIcon();
             this.VersionProductText.Text = "Reflector Teacher";
         }
         #endregion
@@ -45,7 +45,7 @@ namespace Reflector
         private void CheckForUpdates()
         {
             // Perform the update check.
-            bool updatesAvailable = ReflectorTeacher.App.CheckForUpdates();
+            bool updatesAvailable = App.CheckForUpdates();
 
             // If no updates are available at this time, show a window to the user informing of such.
             if (!updatesAvailable)

@@ -92,6 +92,7 @@ namespace Reflector
 
         private void Application_Startup(object sender, StartupEventArgs e)
         {
+            AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
             ZaltefenWPFObjects.ZaltefenSettings.AppName = APPNAME;
 
             ZaltefenWPFObjects.ZaltefenWindowsEnvironment.AppCurrent = Current;
@@ -120,7 +121,7 @@ namespace Reflector
         private void Application_SessionEnding(object sender, SessionEndingCancelEventArgs e)
         {
             ZaltefenCommonLogger.WriteLine("[UX] [App] Detected application session ending.  Closing.");
-            MainWindow.CloseBecauseOfAppSessionEnding();
+            Reflector.MainWindow.CloseBecauseOfAppSessionEnding();
         }
 
         void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)

@@ -28,7 +28,7 @@ namespace Reflector
             InitializeComponent();
 
             // Set the icon.
-            Icon = ReflectorTeacher.App.GetIcon();
+            Icon = App.GetIcon();
         }
         #endregion
 

@@ -12,6 +12,16 @@ namespace Reflector
 {
     public class DeviceFrame : ZaltefenWPFObjects.ZaltefenBaseClass
     {
+        /// <summary>
+        /// The connection types that need their own frame handling: content without a device
+        /// frame (a Mac's screen) and a camera casting its picture.
+        /// </summary>
+        public static class DeviceClientConnectionType
+        {
+            public const RFWinClientDeviceType DeviceClientConnectionTypeFrameLessContent = RFWinClientDeviceType.DeviceTypeMac;
+            public const RFWinClientDeviceType DeviceClientConnectionTypeHardCast = RFWinClientDeviceType.DeviceTypeWebcam;
+        }
+
         #region - Config Data -
 
         #region - Insets -

@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using ZaltefenWPFObjects;
 using Zaltefen;
-using ReflectorTeacher;
 
 namespace Reflector
 {
@@ -40,7 +39,7 @@ namespace Reflector
         /// Only the YouTube destination does anything here. The user is always warned, and
         /// alertServer is passed straight through.
         /// </summary>
-        public void EndLiveStream(bool alertServer)
+        public void EndLiveStream(bool alertServer = true)
         {
             switch (LiveStreamDestinationType)
             {
@@ -48,7 +47,7 @@ namespace Reflector
                     // This cast holds because SetLiveStreamDestinationType creates a
                     // YouTubeLiveStreamPage for this type.
                     YouTubeLiveStreamPage youTubeLiveStreamPage = (YouTubeLiveStreamPage)LiveStreamingSetupPage;
-                    youTubeLiveStreamPage.EndLiveStream(warnUser: true, alertServer: alertServer);
+                    youTubeLiveStreamPage.EndLiveStream(userInitiated: true, alertServer: alertServer);
                     break;
             }
         }

@@ -222,10 +222,10 @@ namespace Reflector
 				shouldShowDevice = false;
 			}
 
-			// Approved maps to Show and ApprovedAndHidden maps to Ignore. Every other result stays
-			// NeedsPrompt.
+			// ApprovedAndShown maps to Show and ApprovedAndHidden maps to Ignore. Every other result
+			// stays NeedsPrompt.
 			RFServerWrapperDeviceStartupVisibility visibility = RFServerWrapperDeviceStartupVisibility.NeedsPrompt;
-			if (d.PromptResult == Device.PromptResults.Approved)
+			if (d.PromptResult == Device.PromptResults.ApprovedAndShown)
 			{
 				visibility = RFServerWrapperDeviceStartupVisibility.Show;
 			}
@@ -425,7 +425,7 @@ namespace Reflector
 					d.bestRect = d.currentRect;
 					// Emphasized devices carry twice the weight in the layout engine.
 					d.emphasizeFactor = (dw.Device.IsDeviceEmphasized) ? 2.0 : 1.0;
-                    d.scaleMode = dw.SelectedDeviceScaling.Scaling;
+                    d.scaleMode = (RFWinLayoutScaleMode)dw.SelectedDeviceScaling.Scaling;
                     // A NaN FixedScale means none was set, so the engine gets a neutral scale of
                     // 1.
                     if (double.IsNaN(dw.FixedScale))
@@ -510,8 +510,8 @@ namespace Reflector
 
 		internal static void UpdateServerWithSelectedFrame(Device device, int clientIndex)
 		{
-			DeviceFrame.DeviceColors color = (device.Frame != null) ? (DeviceFrame.DeviceColors)device.Frame.DeviceColor : DeviceFrame.DeviceColors.None;
-			var deviceType = (device.Frame != null) ? device.Frame.DeviceType : DeviceFrame.DeviceTypes.None;
+			DeviceFrame.DeviceColors color = (device.Frame != null) ? (DeviceFrame.DeviceColors)device.Frame.DeviceColor : DeviceFrame.DeviceColors.Unknown;
+			var deviceType = (device.Frame != null) ? device.Frame.DeviceType : DeviceFrame.DeviceTypes.Unknown;
 			String castRatioString = "";
 			if (device.Frame != null && DeviceFrame.IsCastDeviceType(device.Frame.DeviceType))
 			{
@@ -524,7 +524,7 @@ namespace Reflector
 			}
 			// Produces "<type name>[ <cast ratio>]: <color name>", or "No Frame" when there is no
 			// frame type. The cast ratio appears only for cast device types.
-			string result = (deviceType != DeviceFrame.DeviceTypes.None) ? (DeviceFrame.GetDeviceTypeName(deviceType, false) + castRatioString + ": " + DeviceFrame.GetDeviceColorName(color)) : "No Frame";
+			string result = (deviceType != DeviceFrame.DeviceTypes.Unknown) ? (DeviceFrame.GetDeviceTypeName(deviceType, false) + castRatioString + ": " + DeviceFrame.GetDeviceColorName(color)) : "No Frame";
 			ServerWrapper.SendClientFrameSelected(result, clientIndex);
 			ServerWrapper.AddFrameToFrameDictionary(clientIndex, result);
 		}
@@ -961,7 +961,7 @@ namespace Reflector
 		public void RFServerWrapperClientDidConnect(RFWinClientConnection clientConnection)
 		{
 			// Ignore connection if 'Use Built In Screen' is confogured
-			if (clientConnection.DeviceType == 536870912)
+			if ((ulong)clientConnection.DeviceType == 536870912)
 			{
 				return;
 			}

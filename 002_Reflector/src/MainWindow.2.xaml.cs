@@ -404,6 +404,12 @@ namespace Reflector
                     ShowQuickConnectWindow();
                 }
 
+                // Windows' own Project to this PC receiver competes with ours for Miracast.
+                if (!ReflectorSettings.DisableMiracast && !ReflectorSettings.DontRemindProjectTo && IsMiracastProjectToEnabled())
+                {
+                    new MiracastWarningWindow { Owner = this }.Show();
+                }
+
                 // maybe show class hub intro window
                 if (ReflectorLicense.CheckLicenseIsValid(ReflectorRegistrySettings.LicenseKey) == true)
                 {
@@ -932,13 +938,13 @@ namespace Reflector
         {
             if (port.HasValue)
             {
-                ServerWrapper.SetCustomBaseAudioPort((int)port);
+                ServerWrapper.SetBaseAudioPort((int)port);
 
             }
             else
             {
                 // A null port is sent as 0.
-                ServerWrapper.SetCustomBaseAudioPort(0);
+                ServerWrapper.SetBaseAudioPort(0);
             }
         }
 
@@ -949,9 +955,9 @@ namespace Reflector
 
         private void SetDeviceIsFullyConnected(Device device)
         {
-            // Only a device in the Connecting state is promoted. Other states, such as Mirroring,
+            // Only a device not yet fully connected is promoted. Other states, such as Mirroring,
             // are kept.
-            if (device.DeviceState == Device.DeviceStates.Connecting)
+            if (device.DeviceState == Device.DeviceStates.NotFullyConnected)
             {
                 device.DeviceState = Device.DeviceStates.FullyConnected;
             }
@@ -1186,7 +1192,7 @@ namespace Reflector
                         // Windows are walked by key index. Each one is restored from
                         // PreFullScreenClientScaleMode, which was saved when full screen was
                         // entered.
-                        ulong key = DeviceWindow.OpenDeviceWindows.Keys.ElementAt(windowIndex);
+                        int key = DeviceWindow.OpenDeviceWindows.Keys.ElementAt(windowIndex);
                         DeviceWindow dw = DeviceWindow.OpenDeviceWindows[key];
                         dw.SetSelectedDeviceScaling((DeviceScaling.Scalings)dw.Device.PreFullScreenClientScaleMode, false);
                     }

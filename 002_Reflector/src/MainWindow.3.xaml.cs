@@ -609,7 +609,7 @@ namespace Reflector
         /// the waiting-on-prompt list. It also returns null when AttemptToConnectDevice refuses the
         /// connection.
         /// </summary>
-        private Device UpdateDeviceWithClientInfo(RFWinClientConnection clientConnection, Device.DeviceStates? deviceState)
+        private Device UpdateDeviceWithClientInfo(RFWinClientConnection clientConnection, Device.DeviceStates? deviceState = null)
         {
             Device returnDevice = null;
             bool isNewDevice = true;
@@ -647,7 +647,7 @@ namespace Reflector
                     clientConnection.UpdateClientId();
                 }
 
-                if (returnDevice.DeviceCategory == DeviceFrame.DeviceCategories.None)
+                if (returnDevice.DeviceCategory == DeviceFrame.DeviceCategories.Unknown)
                 {
                     returnDevice.RememberedId = returnDevice.ClientConnectionDeviceType.ToString();
                     GetRememberedDeviceData(returnDevice);
@@ -856,7 +856,7 @@ namespace Reflector
         /// connected list, then the waiting-on-prompt list. Every call goes through
         /// MainWindowInstance, so it must already be set.
         /// </summary>
-        internal static void CloseConnection(int index, bool disconnectCameFromCore, Device device, DeviceWindow deviceWindow)
+        internal static void CloseConnection(int index, bool disconnectCameFromCore = false, Device device = null, DeviceWindow deviceWindow = null)
         {
             Logger.P("Closed connection " + index + (device == null ? "" : ": " + device.Name));
 

@@ -191,9 +191,9 @@ namespace Reflector
 				{
 					// Only an Unknown stream type is replaced. A type that is already known is
 					// kept.
-					if (d.Client.CurrentlyStreaming == RFServerWrapper.RFServerWrapperCurrentlyStreaming.Unknown)
+					if (d.Client.CurrentlyStreaming == (int)RFServerWrapper.RFServerWrapperCurrentlyStreaming.Unknown)
 					{
-						d.Client.CurrentlyStreaming = RFServerWrapper.RFServerWrapperCurrentlyStreaming.Mirroring;
+						d.Client.CurrentlyStreaming = (int)RFServerWrapper.RFServerWrapperCurrentlyStreaming.Mirroring;
 					}
 
 					CreateOrUpdateDeviceWindow(d);
@@ -205,9 +205,9 @@ namespace Reflector
 					// is recorded here, and the window is created later.
 					Device tempDevice = ConnectedDevicesWaitingOnPrompt[clientConnection.Index];
 
-					if (tempDevice.Client.CurrentlyStreaming == RFServerWrapper.RFServerWrapperCurrentlyStreaming.Unknown)
+					if (tempDevice.Client.CurrentlyStreaming == (int)RFServerWrapper.RFServerWrapperCurrentlyStreaming.Unknown)
 					{
-						tempDevice.Client.CurrentlyStreaming = RFServerWrapper.RFServerWrapperCurrentlyStreaming.Mirroring;
+						tempDevice.Client.CurrentlyStreaming = (int)RFServerWrapper.RFServerWrapperCurrentlyStreaming.Mirroring;
 					}
 				}
 			}));
@@ -653,7 +653,7 @@ namespace Reflector
 				// window is open. Any other startup visibility leaves the prompt unanswered.
 				if (ReflectorSettings.OnConnection == RFServerWrapperDeviceStartupVisibility.Blank && DevicePromptWindowInstance != null)
 				{
-					switch (clientConnection.ClientDeviceStartupVisibility)
+					switch ((RFServerWrapperDeviceStartupVisibility)clientConnection.ClientDeviceStartupVisibility)
 					{
 						default:
 							break;

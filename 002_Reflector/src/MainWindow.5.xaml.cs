@@ -44,16 +44,6 @@ namespace Reflector
 
     #region Recording
 
-    /// <summary>
-    /// Record is pinned to 0 and Broadcast follows as 1. Adding a member between them renumbers
-    /// Broadcast.
-    /// </summary>
-    public enum RecordMode
-    {
-      Record = 0,
-      Broadcast,
-    }
-
     private static DeviceWindow DeviceWindowThatStoppedRecording = null;
 
     /// <summary>

@@ -494,7 +494,7 @@ namespace Reflector
                 if (button.Tag != null)
                 {
                     var clientId = (int)button.Tag;
-                    ToggleDeviceIsEmphasized(clientId, perpetuateChange: true);
+                    ToggleDeviceIsEmphasized(clientId, updateServer: true);
                 }
             }
         }
@@ -640,7 +640,7 @@ namespace Reflector
             if (sender != null && sender.GetType() == typeof(DeviceWindow))
             {
                 var window = (DeviceWindow)sender;
-                UpdateDeviceWindowLayout(restrictIfTaskbarVisible: true);
+                UpdateDeviceWindowLayout(forceArrange: true);
             }
 
 

@@ -352,7 +352,7 @@ namespace Reflector
             return AudioInputDevices.Values.OrderBy(f => f.Name).ToList();
         }
 
-        internal static String GetKVStoreValue(String key, Boolean useSecure)
+        internal static String GetKVStoreValue(String key, Boolean useSecure = false)
         {
             // Null is returned both for an empty key and when no wrapper exists, so null does not
             // by itself mean the key is absent.
@@ -546,7 +546,7 @@ namespace Reflector
             ServerWrapper.SetClientForcedOrientation(device.Client, forcedOrientation, currentlyStreaming);
         }
 
-        internal static void SetIsLiveStreaming(Boolean isLiveStreaming, Boolean alertRecordingEngine)
+        internal static void SetIsLiveStreaming(Boolean isLiveStreaming, Boolean alertRecordingEngine = false)
         {
             // RecordingMode becomes Broadcast on both paths, including when streaming is turned
             // off. When alertRecordingEngine is false, only the flag and the UI change, and no
@@ -767,7 +767,7 @@ namespace Reflector
             SaveSettings();
         }
 
-        internal static void SetValueInKVStore(String key, String value, Boolean useSecure, Boolean deferPersist)
+        internal static void SetValueInKVStore(String key, String value, Boolean useSecure = false, Boolean deferPersist = false)
         {
             if (String.IsNullOrEmpty(key)) { return; }
             if (ServerWrapper == null) { return; }

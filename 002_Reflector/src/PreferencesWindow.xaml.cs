@@ -104,6 +104,7 @@ namespace Reflector
 		private void DebugButton_Click(object sender, RoutedEventArgs e)
 		{
 			Logger.P("[UX] User clicked Debug preferences button.");
+			new DebugWindow { Owner = this }.Show();
 		}
 
 		private void DiscoverClassHubButton_Click(object sender, RoutedEventArgs e)

@@ -167,6 +167,25 @@ namespace Reflector
             SetFormKeyValidationState();
         }
 
+        /// <summary>
+        /// A whole key pasted into the first box is spread over the six boxes, one part each. Any
+        /// other text is pasted as usual.
+        /// </summary>
+        void OnPaste(object sender, DataObjectPastingEventArgs e)
+        {
+            string[] parts = (e.DataObject.GetData(DataFormats.UnicodeText) as string ?? "").Trim().Split('-');
+            if (parts.Length != 6)
+            {
+                return;
+            }
+            e.CancelCommand();
+            TextBox[] boxes = { LicenseBoxOne, LicenseBoxTwo, LicenseBoxThree, LicenseBoxFour, LicenseBoxFive, LicenseBoxSix };
+            for (int i = 0; i < boxes.Length; i++)
+            {
+                boxes[i].Text = parts[i];
+            }
+        }
+
         void TryReflector_Click(object sender, RoutedEventArgs e)
         {
             // The button reads "Quit" once the trial has expired, but in both cases this window

@@ -642,6 +642,20 @@ internal unsafe partial class Module1 {
 	}
 
 	/// <summary>
+	/// Miracast needs a wireless adapter that this engine does not drive.
+	/// </summary>
+	internal static bool RFServerIsMiracastSupported(_RFServer* s) {
+		return false;
+	}
+
+	/// <summary>
+	/// A cast session keeps the context it was opened with in its first field.
+	/// </summary>
+	internal static void* CastServerApplicationSessionGetContext(CastServerApplicationSession* session) {
+		return *(void**)session;
+	}
+
+	/// <summary>
 	/// The licence service refuses every key.
 	/// </summary>
 	internal static bool RFServerValidateLicenseKey(_RFServer* s, _SQString* key) {

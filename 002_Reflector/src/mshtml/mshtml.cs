@@ -26,6 +26,15 @@ namespace mshtml {
     }
     
     /// <summary>
+    /// The IHTMLDocument interface is the base of IHTMLDocument2.
+    /// </summary>
+    [ComImport()]
+    [Guid("626FC520-A41E-11CF-A731-00A0C9082637")]
+    [TypeIdentifier()]
+    public interface IHTMLDocument {
+    }
+    
+    /// <summary>
     /// The IHTMLElement interface represents objects that are based on the HTMLElement object.
     /// </summary>
     [ComImport()]
