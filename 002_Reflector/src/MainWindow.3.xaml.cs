@@ -435,6 +435,7 @@ namespace Reflector
             CloseRemotePairingWindow();
 
             RemotePairingWindowInstance = new RemotePairingWindow(ZaltefenConversion.ConvertSpecialChars(device), deviceId);
+            RemotePairingWindowInstance.Closed += RemotePairingWindowInstance_Closed;
 
             if (this.IsVisible)
             {

@@ -827,6 +827,17 @@ namespace Reflector
         }
 
         /// <summary>
+        /// A pairing window the user closed is forgotten, so it is not closed again.
+        /// </summary>
+        private void RemotePairingWindowInstance_Closed(object sender, EventArgs e)
+        {
+            if (sender == RemotePairingWindowInstance)
+            {
+                RemotePairingWindowInstance = null;
+            }
+        }
+
+        /// <summary>
         /// The label uses a literal string here, while Broadcast takes its label from resources.
         /// </summary>
         private void RecordAllMenuItem_Click(object sender, RoutedEventArgs e)

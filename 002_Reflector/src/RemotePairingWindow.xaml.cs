@@ -22,7 +22,8 @@ namespace Reflector
         }
 
         /// <summary>
-        /// A code that is not four characters keeps the window open for another try.
+        /// A code that is not four characters keeps the window open for another try. The window
+        /// stays open until the server reports the pairing ended, so a wrong code can be retyped.
         /// </summary>
         private void PairButton_Click(object sender, RoutedEventArgs e)
         {
@@ -35,14 +36,12 @@ namespace Reflector
             }
 
             Logger.P("[UX] User sent pairing code for remote " + DeviceName);
-            Close();
         }
 
         private void DenyButton_Click(object sender, RoutedEventArgs e)
         {
             Logger.P("[UX] User denied pairing for remote " + DeviceName);
             MainWindow.MainWindowInstance.DenyRemotePairing(DeviceId);
-            Close();
         }
     }
 }

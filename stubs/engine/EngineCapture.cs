@@ -77,8 +77,8 @@ internal unsafe partial class Module1 {
 	}
 
 	internal static void RFWindowsCameraCaptureSetDevice(_RFWindowsCameraCapture* c, sbyte* id, sbyte* name) {
-		Capture(c->state).DeviceId = new string(id);
-		Capture(c->state).DeviceName = new string(name);
+		Capture(c->state).DeviceId = id == null ? null : new string(id);
+		Capture(c->state).DeviceName = name == null ? null : new string(name);
 	}
 
 	internal static void RFWindowsCameraCaptureStart(_RFWindowsCameraCapture* c) { Capture(c->state).Running = true; }

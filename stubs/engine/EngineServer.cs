@@ -592,6 +592,16 @@ internal unsafe partial class Module1 {
 	internal static void RFServerRemoveLocalDisplayClient(_RFServer* s) { Server(s).LocalDisplay = null; }
 
 	/// <summary>
+	/// Ends a remote's pairing request: the authorization callback with the id -1 says so.
+	/// </summary>
+	internal static void EngineEndPairing(EngineServer e, EngineRemote remote) {
+		e.PendingRemotes.Remove(remote.Id);
+		_SQString* name = SQStringCreate(remote.Name);
+		e.Callbacks.remoteAuthorization(e.Handle, name, -1, e.Context);
+		SQObjectRelease(name);
+	}
+
+	/// <summary>
 	/// The code must be the one the remote shows. A wrong code leaves the request pending.
 	/// </summary>
 	internal static void RFServerSendRemotePairCode(_RFServer* s, int remoteId, _SQString* code) {
@@ -599,14 +609,16 @@ internal unsafe partial class Module1 {
 		EngineRemote remote;
 		if (!e.PendingRemotes.TryGetValue(remoteId, out remote) || remote.Code != SQStringValue(code))
 			return;
-		e.PendingRemotes.Remove(remoteId);
+		EngineEndPairing(e, remote);
 		e.PairedRemotes[remoteId] = remote.Name;
 		e.Director = remote;
 		e.Callbacks.remoteDidConnect(s, SQStringCreate(remote.Name), remoteId, e.Context);
 	}
 
 	internal static void RFServerDenyRemotePairing(_RFServer* s, int remoteId) {
-		Server(s).PendingRemotes.Remove(remoteId);
+		EngineRemote remote;
+		if (Server(s).PendingRemotes.TryGetValue(remoteId, out remote))
+			EngineEndPairing(Server(s), remote);
 	}
 
 	internal static void RFServerUnpairDevice(_RFServer* s, int remoteId) {

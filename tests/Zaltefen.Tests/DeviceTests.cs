@@ -156,7 +156,9 @@ public unsafe class DeviceTests {
 			Assert.True(r.Callbacks.Has($"RemoteAuthorization Director {director}"));
 			r.Wrapper.SendRemotePairCode("1111", director);
 			Assert.True(RFEngineSimulator.IsRemotePairingPending(director));
+			Assert.False(r.Callbacks.Has("RemoteAuthorization Director -1"));
 			r.Wrapper.SendRemotePairCode("4321", director);
+			Assert.True(r.Callbacks.Has("RemoteAuthorization Director -1"));
 			Assert.True(r.Callbacks.Has($"RemoteDidConnect Director {director}"));
 			Assert.True(r.Wrapper.IsDirectorConnected());
 			Assert.Equal("Director", r.Wrapper.GetConnectedDirectorName());
@@ -165,6 +167,7 @@ public unsafe class DeviceTests {
 			int other = RFEngineSimulator.RequestRemotePairing("Other", "0000");
 			r.Wrapper.DenyRemotePairing(other);
 			Assert.False(RFEngineSimulator.IsRemotePairingPending(other));
+			Assert.True(r.Callbacks.Has("RemoteAuthorization Other -1"));
 
 			r.Wrapper.UnpairRemote(director);
 			Assert.Empty(r.Wrapper.GetPairedRemotesList());
@@ -195,6 +198,10 @@ public unsafe class DeviceTests {
 			r.Wrapper.ToggleCameraRecording(true);
 			Assert.True(RFEngineSimulator.IsCapturing(true, out device));
 			Assert.Equal("cam-1", device);
+			Assert.True(r.Wrapper.GetWebcamDevices().Single().IsSelected);
+			r.Wrapper.SetCameraCaptureDevice(null);
+			Assert.False(r.Wrapper.GetWebcamDevices().Single().IsSelected);
+			r.Wrapper.SetCameraCaptureDevice(camera);
 			RFEngineSimulator.PlugDevice(true, "cam-1", null);
 			Assert.False(RFEngineSimulator.IsCapturing(true, out device));
 			r.Wrapper.ToggleCameraRecording(false);

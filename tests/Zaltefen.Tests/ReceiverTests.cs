@@ -63,6 +63,7 @@ public class ReceiverTests {
 			Assert.Null(r.Wrapper.GetValueFromSQKVStore("Missing", false));
 		}
 		RFServerWrapper.RFServerWrapper next = new RFServerWrapper.RFServerWrapper();
+		next.SetNativeCallback(new Callbacks());
 		next.Setup(false, false);
 		Assert.Equal("V", next.GetValueFromSQKVStore("LoggingLevel", false));
 		Assert.Equal("hidden", next.GetValueFromSQKVStore("LoggingLevel", true));

@@ -355,10 +355,13 @@ namespace RFServerWrapper {
 			RFServerSetUsingSystemName(server, usingSystemName ? true : false);
 			RFServerSetName(server, SQStringWithCString(cNameCString, 0u));
 		}
+		/// <summary>
+		/// A null device clears the webcam.
+		/// </summary>
 		public unsafe void SetCameraCaptureDevice(RFWinWebcamDevice device) {
-			IntPtr cName = Marshal.StringToHGlobalAnsi(device.Name);
+			IntPtr cName = Marshal.StringToHGlobalAnsi(device == null ? null : device.Name);
 			SByte* cNameCString = (SByte*)cName.ToPointer();
-			IntPtr cId = Marshal.StringToHGlobalAnsi(device.Id);
+			IntPtr cId = Marshal.StringToHGlobalAnsi(device == null ? null : device.Id);
 			SByte* cIdCString = (SByte*)cId.ToPointer();
 			RFWindowsCameraCaptureSetDevice(cameraCaptureMethod, cIdCString, cNameCString);
 		}
