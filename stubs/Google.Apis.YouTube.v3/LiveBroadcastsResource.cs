@@ -35,66 +35,19 @@ namespace Google.Apis.YouTube.v3
 			return new TransitionRequest(service, broadcastStatus, id, part);
 		}
 
-		/// <summary>GET liveBroadcasts: the broadcasts with the given id.</summary>
-		public class ListRequest : YouTubeRequest<LiveBroadcastListResponse>
+		/// <summary>GET liveBroadcasts: the items with the given id.</summary>
+		public class ListRequest : YouTubeListRequest<LiveBroadcastListResponse>
 		{
-			public ListRequest(IClientService service, string part) : base(service, part)
+			public ListRequest(IClientService service, string part) : base(service, part, "liveBroadcasts")
 			{
-			}
-
-			[RequestParameter("id", RequestParameterType.Query)]
-			public virtual string Id { get; set; }
-
-			public override string MethodName
-			{
-				get { return "list"; }
-			}
-
-			public override string HttpMethod
-			{
-				get { return "GET"; }
-			}
-
-			public override string RestPath
-			{
-				get { return "liveBroadcasts"; }
-			}
-
-			protected override void InitParameters()
-			{
-				base.InitParameters();
-				AddQueryParameter("id", false);
 			}
 		}
 
-		/// <summary>POST liveBroadcasts: creates the broadcast given as the body.</summary>
-		public class InsertRequest : YouTubeRequest<LiveBroadcast>
+		/// <summary>POST liveBroadcasts: creates the item given as the body.</summary>
+		public class InsertRequest : YouTubeInsertRequest<LiveBroadcast>
 		{
-			public InsertRequest(IClientService service, LiveBroadcast body, string part) : base(service, part)
+			public InsertRequest(IClientService service, LiveBroadcast body, string part) : base(service, body, part, "liveBroadcasts")
 			{
-				Body = body;
-			}
-
-			private LiveBroadcast Body { get; set; }
-
-			protected override object GetBody()
-			{
-				return Body;
-			}
-
-			public override string MethodName
-			{
-				get { return "insert"; }
-			}
-
-			public override string HttpMethod
-			{
-				get { return "POST"; }
-			}
-
-			public override string RestPath
-			{
-				get { return "liveBroadcasts"; }
 			}
 		}
 

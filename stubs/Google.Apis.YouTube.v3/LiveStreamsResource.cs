@@ -25,66 +25,19 @@ namespace Google.Apis.YouTube.v3
 			return new InsertRequest(service, body, part);
 		}
 
-		/// <summary>GET liveStreams: the streams with the given id.</summary>
-		public class ListRequest : YouTubeRequest<LiveStreamListResponse>
+		/// <summary>GET liveStreams: the items with the given id.</summary>
+		public class ListRequest : YouTubeListRequest<LiveStreamListResponse>
 		{
-			public ListRequest(IClientService service, string part) : base(service, part)
+			public ListRequest(IClientService service, string part) : base(service, part, "liveStreams")
 			{
-			}
-
-			[RequestParameter("id", RequestParameterType.Query)]
-			public virtual string Id { get; set; }
-
-			public override string MethodName
-			{
-				get { return "list"; }
-			}
-
-			public override string HttpMethod
-			{
-				get { return "GET"; }
-			}
-
-			public override string RestPath
-			{
-				get { return "liveStreams"; }
-			}
-
-			protected override void InitParameters()
-			{
-				base.InitParameters();
-				AddQueryParameter("id", false);
 			}
 		}
 
-		/// <summary>POST liveStreams: creates the stream given as the body.</summary>
-		public class InsertRequest : YouTubeRequest<LiveStream>
+		/// <summary>POST liveStreams: creates the item given as the body.</summary>
+		public class InsertRequest : YouTubeInsertRequest<LiveStream>
 		{
-			public InsertRequest(IClientService service, LiveStream body, string part) : base(service, part)
+			public InsertRequest(IClientService service, LiveStream body, string part) : base(service, body, part, "liveStreams")
 			{
-				Body = body;
-			}
-
-			private LiveStream Body { get; set; }
-
-			protected override object GetBody()
-			{
-				return Body;
-			}
-
-			public override string MethodName
-			{
-				get { return "insert"; }
-			}
-
-			public override string HttpMethod
-			{
-				get { return "POST"; }
-			}
-
-			public override string RestPath
-			{
-				get { return "liveStreams"; }
 			}
 		}
 	}

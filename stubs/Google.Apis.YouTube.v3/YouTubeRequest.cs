@@ -32,4 +32,72 @@ namespace Google.Apis.YouTube.v3
 			RequestParameters.Add(name, new Parameter { Name = name, IsRequired = isRequired, ParameterType = "query" });
 		}
 	}
+
+	/// <summary>GET on a resource: the items with the given id.</summary>
+	public abstract class YouTubeListRequest<TResponse> : YouTubeRequest<TResponse>
+	{
+		private readonly string resource;
+
+		protected YouTubeListRequest(IClientService service, string part, string resource) : base(service, part)
+		{
+			this.resource = resource;
+		}
+
+		[RequestParameter("id", RequestParameterType.Query)]
+		public virtual string Id { get; set; }
+
+		public override string MethodName
+		{
+			get { return "list"; }
+		}
+
+		public override string HttpMethod
+		{
+			get { return "GET"; }
+		}
+
+		public override string RestPath
+		{
+			get { return resource; }
+		}
+
+		protected override void InitParameters()
+		{
+			base.InitParameters();
+			AddQueryParameter("id", false);
+		}
+	}
+
+	/// <summary>POST on a resource: creates the item given as the body.</summary>
+	public abstract class YouTubeInsertRequest<TBody> : YouTubeRequest<TBody>
+	{
+		private readonly string resource;
+		private readonly TBody body;
+
+		protected YouTubeInsertRequest(IClientService service, TBody body, string part, string resource) : base(service, part)
+		{
+			this.body = body;
+			this.resource = resource;
+		}
+
+		protected override object GetBody()
+		{
+			return body;
+		}
+
+		public override string MethodName
+		{
+			get { return "insert"; }
+		}
+
+		public override string HttpMethod
+		{
+			get { return "POST"; }
+		}
+
+		public override string RestPath
+		{
+			get { return resource; }
+		}
+	}
 }
