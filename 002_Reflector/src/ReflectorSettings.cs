@@ -693,7 +693,7 @@ namespace Reflector
         public static bool UseSystemNameValueChanged = false;
 
 
-        private static double _VoiceOverVolume = 50;
+        private static double _VoiceOverVolume = 0.5;
         public static double VoiceOverVolume
         {
             get
@@ -873,6 +873,9 @@ namespace Reflector
                     case "4X3":
                         _DefaultResolution = RFServerWrapperOptimizeMode.Ratio4x3;
                         break;
+                    case "720P":
+                        _DefaultResolution = RFServerWrapperOptimizeMode.RFServerWrapperOptimize720p;
+                        break;
                     case "MANUAL":
                     case "DEFAULT":
                         _DefaultResolution = RFServerWrapperOptimizeMode.DefaultResolution;
@@ -992,7 +995,7 @@ namespace Reflector
                 result = result.ToUpper();
                 switch (result)
                 {
-                    case "THIRDTYFRAMESPERSECOND":
+                    case "THIRTYFRAMESPERSECOND":
                         _RecordingFrameRate = RFRecordingFrameRate.RFRecordingThirtyFramesPerSecond;
                         break;
                     case "FIFTEENFRAMESPERSECOND":
@@ -1024,30 +1027,6 @@ namespace Reflector
                         break;
                     case "BESTFORSINGLEDEVICE":
                         _RecordingMode = RFRecordingMode.RFRecordingModeBestForSingleDevice;
-                        break;
-                }
-            }
-
-            result = MainWindow.GetKVStoreValue("RecordingQuality");
-            if (!string.IsNullOrWhiteSpace(result))
-            {
-                result = result.ToUpper();
-                switch (result)
-                {
-                    case "VERYLOW":
-                        _RecordingQuality = RFRecorderOutputVideoQuality.RFRecorderOutputVideoQualityVeryLow;
-                        break;
-                    case "LOW":
-                        _RecordingQuality = RFRecorderOutputVideoQuality.RFRecorderOutputVideoQualityLow;
-                        break;
-                    case "MEDIUM":
-                        _RecordingQuality = RFRecorderOutputVideoQuality.RFRecorderOutputVideoQualityMedium;
-                        break;
-                    case "HIGH":
-                        _RecordingQuality = RFRecorderOutputVideoQuality.RFRecorderOutputVideoQualityHigh;
-                        break;
-                    case "VERYHIGH":
-                        _RecordingQuality = RFRecorderOutputVideoQuality.RFRecorderOutputVideoQualityVeryHigh;
                         break;
                 }
             }
@@ -1555,7 +1534,9 @@ namespace Reflector
             MainWindow.SetValueInKVStore("AlwaysOnTop", AlwaysOnTop.ToString());
             MainWindow.SetValueInKVStore("BroadcastName", BroadcastName);
             MainWindow.SetValueInKVStore("CustomBaseAudioPort", CustomBaseAudioPort.ToString());
-            MainWindow.SetValueInKVStore("DefaultResolution", DefaultResolution.ToString().Replace("RFServerWrapperOptimize", ""));
+            // The wrapper's enums give one value several names, so ToString can't be relied on:
+            // these settings are written under the names LoadSettings matches.
+            MainWindow.SetValueInKVStore("DefaultResolution", new[] { "HIRES", "720P", "4K", "4X3", "IPAD2", "IPHONE4", "IPHONE5", "IPHONE6", "IPHONE6PLUS", "IPHONEX" }[(int)DefaultResolution]);
             // E.g. StretchToFit becomes STRETCHTOFIT, matching the cases LoadSettings reads.
             MainWindow.SetValueInKVStore("DefaultScale", DefaultScale.ToString().ToUpper());
             MainWindow.SetValueInKVStore("DisableAirPlay", DisableAirPlay.ToString());
@@ -1566,8 +1547,8 @@ namespace Reflector
             MainWindow.SetValueInKVStore("FullscreenBackground", FullscreenBackground);
             MainWindow.SetValueInKVStore("LastRecordingInputDevice", LastRecordingInputDevice);
             MainWindow.SetValueInKVStore("LastWebcamDevice", LastWebcamDevice);
-            MainWindow.SetValueInKVStore("LoggingLevel", LoggingLevel.ToString().ToUpper());
-            MainWindow.SetValueInKVStore("OnConnection", OnConnection.ToString().Replace("RFServerWrapperDeviceStartupVisibility", ""));
+            MainWindow.SetValueInKVStore("LoggingLevel", LoggingLevel == LogLevel.Verbose ? "V" : LoggingLevel == LogLevel.Debug ? "D" : "P");
+            MainWindow.SetValueInKVStore("OnConnection", OnConnection == RFServerWrapperDeviceStartupVisibility.ConnectAndShow ? "CONNECTANDSHOW" : OnConnection == RFServerWrapperDeviceStartupVisibility.ConnectAndHideIfNotPreviouslyApproved ? "CONNECTANDHIDE" : "PROMPT");
             // Encrypted before writing. The plain value stays only in _Password.
             MainWindow.SetValueInKVStore("Password", ZaltefenEncryption.EncryptString(Password), true);
             MainWindow.SetValueInKVStore("RecordingBackground", RecordingBackground);
@@ -1630,7 +1611,7 @@ namespace Reflector
                 }
             }
 
-            MainWindow.SetValueInKVStore("Security", Security.ToString().Replace("RFServerWrapperPasswordMode", "").ToUpper());
+            MainWindow.SetValueInKVStore("Security", Security == RFServerWrapperPasswordMode.StringPassword ? "STRING" : Security == RFServerWrapperPasswordMode.KeypadPassword ? "ONSCREEN" : "NONE");
             // Written in its enum casing, e.g. OnHover. LoadSettings upper-cases the text before
             // matching.
             MainWindow.SetValueInKVStore("ShowClientName", ShowClientName.ToString());
