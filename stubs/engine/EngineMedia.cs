@@ -67,24 +67,26 @@ internal unsafe partial class Module1 {
 
 	/// <summary>
 	/// Draws the frame centred on a canvas of the recording size filled with the background colour,
-	/// appends it and reports the progress.
+	/// appends it and reports the progress. At 0×0 (automatic) the canvas is the frame's size.
 	/// </summary>
 	internal static void EngineRecordFrame(EngineServer e, EngineClient c) {
 		EngineRecorder r = e.Recorder;
 		if (r.ClientIndex != c.Index)
 			return;
-		byte[] canvas = new byte[r.Width * r.Height * 4];
+		bool automatic = r.Width == 0 && r.Height == 0;
+		int canvasWidth = automatic ? c.LastFrameWidth : r.Width, canvasHeight = automatic ? c.LastFrameHeight : r.Height;
+		byte[] canvas = new byte[canvasWidth * canvasHeight * 4];
 		for (int i = 0; i < canvas.Length; i += 4) {
 			canvas[i] = (byte)r.BackgroundB;
 			canvas[i + 1] = (byte)r.BackgroundG;
 			canvas[i + 2] = (byte)r.BackgroundR;
 			canvas[i + 3] = 255;
 		}
-		int left = (r.Width - c.LastFrameWidth) / 2, top = (r.Height - c.LastFrameHeight) / 2;
-		for (int y = Math.Max(0, -top); y < c.LastFrameHeight && y + top < r.Height; y++) {
-			int x0 = Math.Max(0, -left), width = Math.Min(c.LastFrameWidth, r.Width - left) - x0;
+		int left = (canvasWidth - c.LastFrameWidth) / 2, top = (canvasHeight - c.LastFrameHeight) / 2;
+		for (int y = Math.Max(0, -top); y < c.LastFrameHeight && y + top < canvasHeight; y++) {
+			int x0 = Math.Max(0, -left), width = Math.Min(c.LastFrameWidth, canvasWidth - left) - x0;
 			if (width > 0)
-				Buffer.BlockCopy(c.LastFrame, (y * c.LastFrameWidth + x0) * 4, canvas, ((y + top) * r.Width + left + x0) * 4, width * 4);
+				Buffer.BlockCopy(c.LastFrame, (y * c.LastFrameWidth + x0) * 4, canvas, ((y + top) * canvasWidth + left + x0) * 4, width * 4);
 		}
 		if (r.File != null)
 			r.File.Write(canvas, 0, canvas.Length);

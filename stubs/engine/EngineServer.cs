@@ -39,7 +39,7 @@ internal sealed unsafe class EngineServer {
 	internal void* Context;
 	internal readonly object Lock = new object();
 	internal string Folder, Name, Password, OnscreenCode, QuickConnectCode;
-	internal bool UsingSystemName, Running, Prd, FullScreen, ShowQuickConnectWindow, HideIntroWindow;
+	internal bool UsingSystemName, Running, Prd, FullScreen, ShowQuickConnectWindow;
 	internal bool DisableAirPlay, DisableChromecast, DisableMiracast, RemoteBroadcast, StudentBroadcast;
 	internal bool AlwaysOnTop, DefaultIsFullscreen, ShowFrame, UseDesktopForFullscreenBackground, LaunchAtLogin, RoundRobin, UseExternalVideoPlayer;
 	internal int OptimizeMode, BaseAudioPort, MaxClients = 32, PasswordMode, ShowClientName, DefaultScaling, Transactions, NextIndex, NextRemoteId = 1;
@@ -87,6 +87,33 @@ internal sealed unsafe class EngineServer {
 		Directory.CreateDirectory(Folder);
 		for (int i = 0; i < 2; i++)
 			File.WriteAllLines(StorePath(i == 1), Store[i].Select(kv => Uri.EscapeDataString(kv.Key) + "\t" + Uri.EscapeDataString(kv.Value ?? "")));
+	}
+
+	/// <summary>
+	/// The engine's own settings, kept in the plain store so that they survive a restart.
+	/// </summary>
+	internal string Setting(string key) {
+		string value;
+		lock (Lock)
+			Store[0].TryGetValue(key, out value);
+		return value;
+	}
+
+	internal void KeepSetting(string key, string value) {
+		lock (Lock) {
+			Store[0][key] = value;
+			PersistStore();
+		}
+	}
+
+	/// <summary>
+	/// Takes the ids of the included and the preferred interfaces, each joined with newlines.
+	/// </summary>
+	internal void SetInterfaces(string included, string preferred) {
+		IncludedInterfaces.Clear();
+		IncludedInterfaces.AddRange((included ?? "").Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries));
+		PreferredInterfaces.Clear();
+		PreferredInterfaces.AddRange((preferred ?? "").Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries));
 	}
 
 	/// <summary>
@@ -155,6 +182,7 @@ internal unsafe partial class Module1 {
 		EngineServer server = new EngineServer { Folder = new string(storageFolder) };
 		server.Handle = EngineHandle<_RFServer>(server);
 		server.LoadStore();
+		server.SetInterfaces(server.Setting("IncludedNetworkInterfaces"), server.Setting("PreferredNetworkInterfaces"));
 		return server.Handle;
 	}
 
@@ -268,8 +296,8 @@ internal unsafe partial class Module1 {
 	internal static void RFServerSetShowQuickConnectWindow(_RFServer* s, bool value) { Server(s).ShowQuickConnectWindow = value; }
 	internal static bool RFServerGetShowQuickConnectWindow(_RFServer* s) { return Server(s).ShowQuickConnectWindow; }
 	internal static bool RFServerGetFullScreen(_RFServer* s) { return Server(s).FullScreen; }
-	internal static bool RFServerClassHubGetHideIntroWindow(_RFServer* s) { return Server(s).HideIntroWindow; }
-	internal static void RFServerClassHubSetHideIntroWindow(_RFServer* s, bool hide) { Server(s).HideIntroWindow = hide; }
+	internal static bool RFServerClassHubGetHideIntroWindow(_RFServer* s) { return Server(s).Setting("ClassHubHideIntroWindow") == "1"; }
+	internal static void RFServerClassHubSetHideIntroWindow(_RFServer* s, bool hide) { Server(s).KeepSetting("ClassHubHideIntroWindow", hide ? "1" : "0"); }
 	internal static void RFServerSetRemoteDisplayQuickConnectCode(_RFServer* s, _SQString* code) { Server(s).QuickConnectCode = SQStringValue(code); }
 
 	/// <summary>
@@ -343,15 +371,13 @@ internal unsafe partial class Module1 {
 	}
 
 	/// <summary>
-	/// Takes the ids of the included and the preferred interfaces, each joined with newlines. An
-	/// empty included list includes every interface.
+	/// An empty included list includes every interface. The choice is kept for the next start.
 	/// </summary>
 	internal static void RFServerSetNetworkInterfaces(_RFServer* s, _SQString* included, _SQString* preferred) {
 		EngineServer e = Server(s);
-		e.IncludedInterfaces.Clear();
-		e.IncludedInterfaces.AddRange((SQStringValue(included) ?? "").Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries));
-		e.PreferredInterfaces.Clear();
-		e.PreferredInterfaces.AddRange((SQStringValue(preferred) ?? "").Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries));
+		e.SetInterfaces(SQStringValue(included), SQStringValue(preferred));
+		e.KeepSetting("IncludedNetworkInterfaces", SQStringValue(included) ?? "");
+		e.KeepSetting("PreferredNetworkInterfaces", SQStringValue(preferred) ?? "");
 		if (e.Callbacks.networkListUpdated != null)
 			e.Callbacks.networkListUpdated(s, e.Context);
 	}
@@ -411,10 +437,21 @@ internal unsafe partial class Module1 {
 		return c != null && c.Visible ? 1 : 0;
 	}
 
+	/// <summary>
+	/// Tells the wrapper that a client's state is new, as the engine does when the client connects
+	/// and whenever its visibility, emphasis, startup visibility, forced orientation, frame, scale
+	/// or recording wish changes, here or from a director.
+	/// </summary>
+	internal static void EngineClientUpdated(EngineServer e, EngineClient c) {
+		e.Callbacks.remoteDeviceUpdate(e.Handle, c.Index, e.Context);
+	}
+
 	internal static void RFServerSetClientVisibility(_RFServer* s, int clientIndex, bool visible) {
 		EngineClient c = Server(s).Client(clientIndex);
-		if (c != null)
+		if (c != null && c.Visible != visible) {
 			c.Visible = visible;
+			EngineClientUpdated(Server(s), c);
+		}
 	}
 
 	internal static int RFServerIsClientEmphasized(_RFServer* s, int clientIndex) {
@@ -424,8 +461,10 @@ internal unsafe partial class Module1 {
 
 	internal static void RFServerSetClientEmphasized(_RFServer* s, int clientIndex, int emphasized) {
 		EngineClient c = Server(s).Client(clientIndex);
-		if (c != null)
+		if (c != null && c.Emphasized != emphasized) {
 			c.Emphasized = emphasized;
+			EngineClientUpdated(Server(s), c);
+		}
 	}
 
 	internal static int RFServerGetClientForcedOrientation(_RFServer* s, int clientIndex) {
@@ -435,8 +474,10 @@ internal unsafe partial class Module1 {
 
 	internal static void RFServerSetClientForcedOrientation(_RFServer* s, int clientIndex, int forcedOrientation) {
 		EngineClient c = Server(s).Client(clientIndex);
-		if (c != null)
+		if (c != null && c.ForcedOrientation != forcedOrientation) {
 			c.ForcedOrientation = forcedOrientation;
+			EngineClientUpdated(Server(s), c);
+		}
 	}
 
 	internal static _RFDeviceStartupVisibility RFServerGetClientStartupVisibility(_RFServer* s, int clientIndex) {
@@ -451,9 +492,13 @@ internal unsafe partial class Module1 {
 		EngineClient c = Server(s).Client(clientIndex);
 		if (c == null)
 			return;
-		c.StartupVisibility = visibility;
+		bool visible = c.Visible;
 		if (visibility != _RFDeviceStartupVisibility.RFDeviceStartupVisibilityPrompt)
 			c.Visible = visibility == _RFDeviceStartupVisibility.RFDeviceStartupVisibilityShow;
+		if (c.StartupVisibility != visibility || c.Visible != visible) {
+			c.StartupVisibility = visibility;
+			EngineClientUpdated(Server(s), c);
+		}
 	}
 
 	internal static _SQString* RFServerGetClientDeviceFrame(_RFServer* s, int clientIndex) {
@@ -463,8 +508,10 @@ internal unsafe partial class Module1 {
 
 	internal static void RFServerSetClientDeviceFrame(_RFServer* s, int clientIndex, _SQString* frame) {
 		EngineClient c = Server(s).Client(clientIndex);
-		if (c != null)
+		if (c != null && c.Frame != SQStringValue(frame)) {
 			c.Frame = SQStringValue(frame);
+			EngineClientUpdated(Server(s), c);
+		}
 	}
 
 	internal static int RFServerGetClientScaleMode(_RFServer* s, int clientIndex) {

@@ -58,6 +58,7 @@ public static unsafe class RFEngineSimulator {
 			e.Callbacks.hideOnscreenCode(e.Handle, e.Context);
 		}
 		e.Callbacks.clientConnected(e.Handle, c.Index, e.Context);
+		Module1.EngineClientUpdated(e, c);
 		if (c.StartupVisibility == _RFDeviceStartupVisibility.RFDeviceStartupVisibilityPrompt)
 			e.Callbacks.clientVisibilityRequest(e.Handle, c.Index, e.Context);
 		return c.Index;
@@ -167,6 +168,22 @@ public static unsafe class RFEngineSimulator {
 		e.Callbacks.remoteAuthorization(e.Handle, remoteName, remote.Id, e.Context);
 		Module1.SQObjectRelease(remoteName);
 		return remote.Id;
+	}
+
+	/// <summary>
+	/// The connected director sends a client's state from its app: shown or hidden, emphasized or
+	/// not, its scale mode and whether it wants to be recorded. Any other remote changes nothing.
+	/// </summary>
+	public static void DirectorUpdateClient(int remoteId, int clientIndex, bool visible, bool emphasized, int scaleMode, bool wantsToBeRecording) {
+		EngineServer e = Receiver;
+		EngineClient c = e.Client(clientIndex);
+		if (e.Director == null || e.Director.Id != remoteId || c == null)
+			return;
+		c.Visible = visible;
+		c.Emphasized = emphasized ? 1 : 0;
+		c.ScaleMode = scaleMode;
+		c.WantsToBeRecording = wantsToBeRecording;
+		Module1.EngineClientUpdated(e, c);
 	}
 
 	/// <summary>

@@ -43,9 +43,9 @@ public unsafe class DeviceTests {
 		using (Receiver r = new Receiver(before: w => w.SetDeviceStartupVisibilityMode(RFServerWrapperDeviceStartupVisibility.PromptUserIfNecessary))) {
 			int pad = r.Mirror("Pad");
 			Assert.True(r.Callbacks.Has($"ClientWantsVisibilityPermission {pad}"));
-			Assert.Equal(0, Module1.RFServerIsClientVisibile(r.Wrapper.server, pad));
+			Assert.False(r.Wrapper.GetClientWithIndex(pad).IsVisible);
 			r.Wrapper.SetDeviceStartupVisibility(pad, RFServerWrapperDeviceStartupVisibility.Show);
-			Assert.Equal(1, Module1.RFServerIsClientVisibile(r.Wrapper.server, pad));
+			Assert.True(r.Wrapper.GetClientWithIndex(pad).IsVisible);
 		}
 	}
 
@@ -66,11 +66,31 @@ public unsafe class DeviceTests {
 			RFEngineSimulator.PlayVideo(pad, 1280, 720, 60);
 			r.Wrapper.SetClientForcedOrientation(client, RFServerWrapperDeviceOrientation.RFServerWrapperDeviceOrientationPortraitBottom, RFServerWrapperCurrentlyStreaming.StreamingVideo);
 			Assert.Equal(new[] { 1280, 720 }, new[] { renderers.Renderer(true, pad).Width, renderers.Renderer(true, pad).Height });
+		}
+	}
 
+	[Fact]
+	public void AClientsShownStateFollowsTheTeacherAndThePairedDirector() {
+		using (Receiver r = new Receiver()) {
+			int pad = r.Mirror("Pad");
+			RFWinClientConnection client = r.Wrapper.GetClientWithIndex(pad);
+			Assert.True(client.IsVisible);
 			r.Wrapper.SetClientVisibility(pad, false);
-			Assert.Equal(0, Module1.RFServerIsClientVisibile(r.Wrapper.server, pad));
+			Assert.False(client.IsVisible);
+			r.Wrapper.SetClientVisibility(pad, true);
+			Assert.True(client.IsVisible);
 			r.Wrapper.SetClientEmphasized(pad, true);
-			Assert.True(r.Wrapper.GetClientEmphasized(pad));
+			Assert.True(client.IsEmphasized);
+
+			int director = RFEngineSimulator.RequestRemotePairing("Director", "4321");
+			int raised = r.Callbacks.Events.Count(e => e == $"RemoteUpdateVisibility {pad}");
+			RFEngineSimulator.DirectorUpdateClient(director, pad, false, false, 2, true);
+			Assert.True(client.IsVisible);
+			r.Wrapper.SendRemotePairCode("4321", director);
+			RFEngineSimulator.DirectorUpdateClient(director, pad, false, false, 2, true);
+			Assert.Equal(raised + 1, r.Callbacks.Events.Count(e => e == $"RemoteUpdateVisibility {pad}"));
+			Assert.Equal((false, false, 2, true), (client.IsVisible, client.IsEmphasized, client.ScaleMode, client.WantsToBeRecording));
+			Assert.True(r.Callbacks.Has($"RemoteUpdateScale {pad}"));
 		}
 	}
 
@@ -134,6 +154,14 @@ public unsafe class DeviceTests {
 			Assert.Equal(new byte[] { 30, 20, 10 }, frame.Take(3));
 			int centre = ((48 / 2) * 64 + 64 / 2) * 4;
 			Assert.Equal(new byte[] { 50, 100, 200 }, frame.Skip(centre).Take(3));
+
+			r.Wrapper.SetRecordingProperties(0, 1, 0, 0, 30, 0, 0, 1);
+			r.Wrapper.StartRecordingClient(pad, true);
+			RFEngineSimulator.SendFrame(pad, 200, 100, 50);
+			r.Wrapper.StopRecordingClient(pad);
+			frame = File.ReadAllBytes(r.Callbacks.RecordedFile);
+			Assert.Equal(16 * 8 * 4, frame.Length);
+			Assert.Equal(new byte[] { 50, 100, 200 }, frame.Take(3));
 		}
 	}
 

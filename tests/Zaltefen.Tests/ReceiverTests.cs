@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.NetworkInformation;
@@ -102,13 +103,21 @@ public class ReceiverTests {
 	}
 
 	[Fact]
-	public void NetworkInterfacesAreTheMachinesAndPreferringOneIsReported() {
+	public void NetworkInterfacesAreTheMachinesAndTheEnginesChoicesSurviveARestart() {
+		List<RFWinNetworkInterface> interfaces;
 		using (Receiver r = new Receiver()) {
-			var interfaces = r.Wrapper.GetNetworkInterfaces();
+			interfaces = r.Wrapper.GetNetworkInterfaces();
 			Assert.Equal(NetworkInterface.GetAllNetworkInterfaces().Where(n => n.NetworkInterfaceType != NetworkInterfaceType.Loopback).Select(n => n.Id).OrderBy(i => i), interfaces.Select(n => n.Id).OrderBy(i => i));
 			r.Wrapper.SetNetworkInterfaces(null, interfaces.Take(1).ToList());
 			Assert.True(r.Callbacks.Has("UpdatedNetworkList"));
 			Assert.All(r.Wrapper.GetNetworkInterfaces(), n => Assert.Equal(n.Id == interfaces.FirstOrDefault()?.Id, n.IsPriority));
+			r.Wrapper.ClassHubSetHideIntroWindow(true);
+		}
+		using (Receiver r = new Receiver()) {
+			Assert.All(r.Wrapper.GetNetworkInterfaces(), n => Assert.Equal(n.Id == interfaces.FirstOrDefault()?.Id, n.IsPriority));
+			Assert.True(r.Wrapper.ClassHubGetHideIntroWindow());
+			r.Wrapper.SetNetworkInterfaces(null, null);
+			r.Wrapper.ClassHubSetHideIntroWindow(false);
 		}
 	}
 }
