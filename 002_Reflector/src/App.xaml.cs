@@ -131,10 +131,15 @@ namespace Reflector
             {
                 exception = new Exception("UNHANDLED EXCEPTION FROM CURRENT DOMAIN");
             }
-            GracefullyHandleException(exception);
+            // This runs on the thread that failed; the message window and the shutdown need the
+            // application's thread.
+            App.Current.Dispatcher.Invoke(new Action(() =>
+            {
+                GracefullyHandleException(exception);
 
-            App currentApp = (App)(App.Current);
-            App.Current.Shutdown();
+                App currentApp = (App)(App.Current);
+                App.Current.Shutdown();
+            }));
         }
 
         void App_DispatcherUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)

@@ -33,6 +33,22 @@ namespace Reflector
         private const int WM_EXITSIZEMOVE = 0x0232;
         #endregion
 
+        #region Types
+        public class DeviceWindowDictionary : Dictionary<int, DeviceWindow>
+        {
+            public new DeviceWindow this[int clientIndex]
+            {
+                get
+                {
+                    DeviceWindow deviceWindow;
+                    TryGetValue(clientIndex, out deviceWindow);
+                    return deviceWindow;
+                }
+                set { base[clientIndex] = value; }
+            }
+        }
+        #endregion
+
         #region Enums
         /// <summary>
         /// The order is the number the server is sent (SetShowClientName).
@@ -48,9 +64,9 @@ namespace Reflector
         #region Shared Properties
         /// <summary>
         /// Every device window, keyed by its device's ClientIndex. A window adds itself when it is
-        /// created; MainWindow.CloseConnection removes it.
+        /// created; MainWindow.CloseConnection removes it. A device without a window gives null.
         /// </summary>
-        public static Dictionary<int, DeviceWindow> OpenDeviceWindows = new Dictionary<int, DeviceWindow>();
+        public static DeviceWindowDictionary OpenDeviceWindows = new DeviceWindowDictionary();
         /// <summary>
         /// The windows of webcams, also keyed by ClientIndex; they are in OpenDeviceWindows as well.
         /// </summary>

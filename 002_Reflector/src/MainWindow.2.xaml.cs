@@ -407,7 +407,12 @@ namespace Reflector
                 // Windows' own Project to this PC receiver competes with ours for Miracast.
                 if (!ReflectorSettings.DisableMiracast && !ReflectorSettings.DontRemindProjectTo && IsMiracastProjectToEnabled())
                 {
-                    new MiracastWarningWindow { Owner = this }.Show();
+                    MiracastWarningWindow miracastWarningWindow = new MiracastWarningWindow();
+                    if (this.IsLoaded && this.HasBeenActivated)
+                    {
+                        miracastWarningWindow.Owner = this;
+                    }
+                    miracastWarningWindow.Show();
                 }
 
                 // maybe show class hub intro window

@@ -577,7 +577,7 @@ namespace Reflector
 
         private void Debug_Click(object sender, RoutedEventArgs e)
         {
-
+            new DebugWindow { Owner = this }.Show();
         }
 
 

@@ -1562,7 +1562,7 @@ namespace Reflector
             // E.g. RFRecordingTenEightyP becomes TENEIGHTYP, matching a case in LoadSettings.
             MainWindow.SetValueInKVStore("RecordingResolution", RecordingResolution.ToString().Replace("RFRecording", "").ToUpper());
 
-            if (_RememberedDevices != null && _RememberedDevices.Count > 0)
+            if (_RememberedDevices != null)
             {
                 int i = 0;
                 foreach (Device device in _RememberedDevices.Values)
@@ -1609,6 +1609,9 @@ namespace Reflector
 
                     i++;
                 }
+                // An empty _Id ends the saved list, so LoadSettings does not read back the slots of
+                // devices that were cleared or forgotten.
+                MainWindow.SetValueInKVStore(REMEMBEREDDEVICEKEYBASE + i.ToString() + "_Id", "", true);
             }
 
             MainWindow.SetValueInKVStore("Security", Security == RFServerWrapperPasswordMode.StringPassword ? "STRING" : Security == RFServerWrapperPasswordMode.KeypadPassword ? "ONSCREEN" : "NONE");
