@@ -47,7 +47,7 @@ internal partial class Module1 {
                 format = AVPixelFormat.AV_PIX_FMT_RGBA;
                 break;
             case SQPixelBufferType.kSQPixelBufferType_RGBX:
-                format = AVPixelFormat.AV_PIX_FMT_RGB24;
+                format = AVPixelFormat.AV_PIX_FMT_RGB0;
                 break;
             case SQPixelBufferType.kSQPixelBufferType_NV12:
                 format = AVPixelFormat.AV_PIX_FMT_NV12;
@@ -109,7 +109,9 @@ internal partial class Module1 {
 
     internal static unsafe _SQString* CreateSqStringFromManaged(string value) {
         IntPtr ansi = Marshal.StringToHGlobalAnsi(value);
-        return SQStringWithCString((sbyte*)ansi.ToPointer(), 0u);
+        _SQString* result = SQStringWithCString((sbyte*)ansi.ToPointer(), 0u);
+        Marshal.FreeHGlobal(ansi);
+        return result;
     }
 
     internal static unsafe void OnLicensePhoneHomeSucceeded(void* callbackContext) {

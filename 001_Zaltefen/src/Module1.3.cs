@@ -95,13 +95,12 @@ internal partial class Module1 {
                             // With no usable rotation, the orientation comes from the inset
                             // content area, width minus both x insets against height minus both y
                             // insets. For example, 1080x1920 with insets 0 gives 1080 <= 1920,
-                            // which maps to LandscapeLeft. A square area also maps to
-                            // LandscapeLeft.
+                            // which maps to PortraitTop. A square area also maps to PortraitTop.
                             if (width - xInset * 2 <= height - yInset * 2) {
-                                effectiveOrientation = _RFServerDeviceOrientation.RFServerDeviceOrientationLandscapeLeft;
+                                effectiveOrientation = _RFServerDeviceOrientation.RFServerDeviceOrientationPortraitTop;
                             }
                             else {
-                                effectiveOrientation = _RFServerDeviceOrientation.RFServerDeviceOrientationPortraitTop;
+                                effectiveOrientation = _RFServerDeviceOrientation.RFServerDeviceOrientationLandscapeLeft;
                             }
                             break;
                         }

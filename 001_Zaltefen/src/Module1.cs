@@ -293,7 +293,11 @@ internal partial class Module1
 	internal unsafe static ATL.CHandle* MoveHandle(ATL.CHandle* self, ATL.CHandle* h)
 	{
 		// The handle is read before the source is zeroed, so a self-move (self == h) keeps its
-		// handle. Zeroing first would lose it.
+		// handle. Zeroing first would lose it. A handle already held by self is closed first.
+		if (self != h && *(long*)self != 0L)
+		{
+			Module1.CloseHandle((void*)(*(long*)self));
+		}
 		void* handle = (void*)(*(long*)h);
 		*(long*)h = 0L;
 		*(long*)self = (long)handle;
@@ -490,13 +494,14 @@ internal partial class Module1
 
 	internal unsafe static int TryAddInt32(int* ptResult, int tLeft, int tRight)
 	{
-		// Only the int.MaxValue bound is tested. For example, 2147483000 + 1000 is rejected
-		// because 647 < 1000.
-		if (2147483647 - tLeft < tRight)
+		// Both bounds are tested in long, so no intermediate wraps. For example, 2147483000 + 1000
+		// is rejected because the sum exceeds int.MaxValue.
+		long sum = (long)tLeft + tRight;
+		if (sum > 2147483647L || sum < -2147483648L)
 		{
 			return -2147024362;
 		}
-		*ptResult = tLeft + tRight;
+		*ptResult = (int)sum;
 		return 0;
 	}
 

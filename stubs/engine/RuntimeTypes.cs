@@ -271,6 +271,7 @@ public enum AVPixelFormat {
 	AV_PIX_FMT_ARGB = 25,
 	AV_PIX_FMT_RGBA = 26,
 	AV_PIX_FMT_BGRA = 28,
+	AV_PIX_FMT_RGB0 = 121,
 }
 
 public enum DXGI_FORMAT {

@@ -72,6 +72,9 @@ internal unsafe partial class Module1 {
 	[DllImport("kernel32.dll")]
 	internal static extern void DeleteCriticalSection(_RTL_CRITICAL_SECTION* cs);
 
+	[DllImport("kernel32.dll")]
+	internal static extern int CloseHandle(void* handle);
+
 	[DllImport("oleaut32.dll")]
 	internal static extern char* SysAllocStringByteLen(long psz, uint len);
 

@@ -56,6 +56,8 @@ public unsafe class DeviceTests {
 		using (Receiver r = new Receiver(classicRenderer: classicRenderer)) {
 			int pad = r.Mirror("Pad", 1024, 768);
 			RFWinClientConnection client = r.Wrapper.GetClientWithIndex(pad);
+			Assert.Equal(3, client.Orientation);
+			RFEngineSimulator.SetMirroringFrame(pad, 768, 1024);
 			Assert.Equal(1, client.Orientation);
 			r.Wrapper.SetClientForcedOrientation(client, RFServerWrapperDeviceOrientation.DeviceOrientationLandscapeLeft, RFServerWrapperCurrentlyStreaming.Mirroring);
 			EngineRenderManager renderers = classicRenderer ? Module1.RenderManager(r.Wrapper.classicRenderManager) : Module1.RenderManager(r.Wrapper.renderManager);

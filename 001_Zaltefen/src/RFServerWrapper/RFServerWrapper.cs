@@ -236,8 +236,8 @@ namespace RFServerWrapper {
 			this.server = null;
 		}
 		/// <summary>
-		/// The password is optional and is passed as a null C string when absent. Only the
-		/// password's HGlobal copy is freed here.
+		/// The password is optional and is passed as a null C string when absent. Both HGlobal
+		/// copies are freed once the run returns.
 		/// </summary>
 		public unsafe void NativeRun(String bonjour, String password, RFServerWrapperOptimizeMode optimizeFor) {
 			enableDecodedFrameLogging = false;
@@ -252,12 +252,13 @@ namespace RFServerWrapper {
 
 			IntPtr cBroadcastName = Marshal.StringToHGlobalAnsi(bonjour);
 			SByte* bonjourCString = (SByte*)cBroadcastName.ToPointer();
-			// The native call reads both C strings during the call, so the password buffer can
-			// only be freed after it returns.
+			// The native call reads both C strings during the call, so the buffers can only be
+			// freed after it returns.
 			RFServerRun(server, bonjourCString, passwordCString, 32, 0, (Int32)optimizeFor);
 			if (password != null) {
 				Marshal.FreeHGlobal(cPassword);
 			}
+			Marshal.FreeHGlobal(cBroadcastName);
 		}
 		/// <summary>
 		/// Both the name and the password are wrapped in native strings. Those strings are released
@@ -274,6 +275,8 @@ namespace RFServerWrapper {
 			IntPtr cBroadcastName = Marshal.StringToHGlobalAnsi(bonjour);
 			_SQString* broadcastNameStr = SQStringWithCString((SByte*)cBroadcastName.ToPointer(), 0u);
 			_SQString* broadcastPass = SQStringWithCString((SByte*)passwordPtr, 0u);
+			Marshal.FreeHGlobal(cPassword);
+			Marshal.FreeHGlobal(cBroadcastName);
 			RFServerStart(server, broadcastNameStr, broadcastPass);
 			// Releasing right after the start call is done on the assumption that the server keeps
 			// its own reference if it needs one.
@@ -329,6 +332,8 @@ namespace RFServerWrapper {
 			_SQString* frame = SQStringWithCString((SByte*)cFrame.ToPointer(), 0u);
 
 			RFServerSetClientDeviceFrame(server, clientIndex, frame);
+			SQObjectRelease(frame);
+			Marshal.FreeHGlobal(cFrame);
 
 			RFWinClientConnection client = GetClientWithIndex(clientIndex);
 			if (client != null)
@@ -339,6 +344,8 @@ namespace RFServerWrapper {
 			IntPtr cCode = Marshal.StringToHGlobalAnsi(remoteCode);
 			_SQString* code = SQStringWithCString((SByte*)cCode.ToPointer(), 0u);
 			RFServerSendRemotePairCode(server, remoteId, code);
+			SQObjectRelease(code);
+			Marshal.FreeHGlobal(cCode);
 		}
 		public unsafe void SendToBack() {
 			RFServerSendToBack(server);
@@ -353,7 +360,10 @@ namespace RFServerWrapper {
 			// The system-name flag is sent before the name so the server applies the new name
 			// under the current mode.
 			RFServerSetUsingSystemName(server, usingSystemName ? true : false);
-			RFServerSetName(server, SQStringWithCString(cNameCString, 0u));
+			_SQString* nameStr = SQStringWithCString(cNameCString, 0u);
+			RFServerSetName(server, nameStr);
+			SQObjectRelease(nameStr);
+			Marshal.FreeHGlobal(cName);
 		}
 		/// <summary>
 		/// A null device clears the webcam.
@@ -364,6 +374,8 @@ namespace RFServerWrapper {
 			IntPtr cId = Marshal.StringToHGlobalAnsi(device == null ? null : device.Id);
 			SByte* cIdCString = (SByte*)cId.ToPointer();
 			RFWindowsCameraCaptureSetDevice(cameraCaptureMethod, cIdCString, cNameCString);
+			Marshal.FreeHGlobal(cId);
+			Marshal.FreeHGlobal(cName);
 		}
 		public unsafe void SetClientVisibility(Int32 clientIndex, [MarshalAs(UnmanagedType.I1)] Boolean isVisible) {
 			// The flag goes through an integer and back to a bool, so the native call receives
@@ -489,7 +501,10 @@ namespace RFServerWrapper {
 			broadcastPassword = password;
 			IntPtr cPassword = Marshal.StringToHGlobalAnsi(password);
 			SByte* cPasswordCString = (SByte*)cPassword.ToPointer();
-			RFServerSetPassword(server, SQStringWithCString(cPasswordCString, 0u));
+			_SQString* passwordStr = SQStringWithCString(cPasswordCString, 0u);
+			RFServerSetPassword(server, passwordStr);
+			SQObjectRelease(passwordStr);
+			Marshal.FreeHGlobal(cPassword);
 		}
 		/// <summary>
 		/// Records the flag and turns off the on-screen watermark on whichever renderer is active.
@@ -526,6 +541,7 @@ namespace RFServerWrapper {
 			_SQString* cIdStr = SQStringWithCString((SByte*)cId.ToPointer(), 0u);
 			RFWindowsMicrophoneCaptureSetSelectedDevice(microphoneRecorder, cIdStr);
 			SQObjectRelease(cIdStr);
+			Marshal.FreeHGlobal(cId);
 			RFServerAddLocalAudioClient(server, RFWindowsMicrophoneCaptureGetLocalConnection(microphoneRecorder));
 		}
 		public unsafe void StopRecordingVoiceOver() {
@@ -545,6 +561,8 @@ namespace RFServerWrapper {
 			_RFServer* server = this.server;
 			if (server != null)
 				RFServerSetRemoteDisplayQuickConnectCode(server, quickConnectCodeStr);
+			SQObjectRelease(quickConnectCodeStr);
+			Marshal.FreeHGlobal(cQuickConnectCode);
 		}
 		public unsafe void DisableRecordingWatermarking() {
 			RFServerRecordingSetWatermark(server, null, 0, 0);
@@ -581,10 +599,10 @@ namespace RFServerWrapper {
 			String directorName = null;
 			// A null native name maps to a null result, not an empty string.
 			if (name != null) {
-				// The buffer is sized at four bytes per character of the native string, which
-				// leaves room for the wide-character copy and its terminator.
-				Char* str = (Char*)malloc((UInt32)(SQStringGetLength(name) * 4));
-				SQStringToWChar(name, str, 2048);
+				// The buffer is sized at four bytes per character of the native string and two more
+				// for the terminator, and the copy is told that room in wide characters.
+				Char* str = (Char*)malloc((UInt32)(SQStringGetLength(name) * 4 + 2));
+				SQStringToWChar(name, str, (Int32)(SQStringGetLength(name) * 2 + 1));
 				directorName = new String(str);
 				free(str);
 			}
