@@ -173,7 +173,7 @@ namespace Reflector
             }
 
             DateTime errorTime = DateTime.Now;
-            string outputFilename = "ReflectorTeacherError_" + errorTime.ToString("yyyyMMddhhmmss") + ".log";
+            string outputFilename = "ReflectorTeacherError_" + errorTime.ToString("yyyyMMddHHmmss") + ".log";
 
             string outputFileDirectory = ZaltefenWPFObjects.ZaltefenWindowsEnvironment.GetDefaultOutputFileDirectory(ReflectorRegistrySettings.UseRoamingFolder);
 
@@ -367,7 +367,7 @@ namespace Reflector
             {
                 string updateJson = JsonConvert.SerializeObject(stats);
 
-                ASCIIEncoding encoding = new ASCIIEncoding();
+                UTF8Encoding encoding = new UTF8Encoding();
                 Byte[] updateBytes = encoding.GetBytes(updateJson);
                 // ContentLength must be set before GetRequestStream and must equal the number of
                 // bytes written.
@@ -376,9 +376,10 @@ namespace Reflector
                 try
                 {
                     //get request stream and send the json
-                    var requestStream = httpWebRequest.GetRequestStream();
-                    requestStream.Write(updateBytes, 0, updateBytes.Length);
-                    requestStream.Close();
+                    using (var requestStream = httpWebRequest.GetRequestStream())
+                    {
+                        requestStream.Write(updateBytes, 0, updateBytes.Length);
+                    }
 
                     //receive the response
                     var httpResponse = (HttpWebResponse)httpWebRequest.GetResponse();
@@ -394,6 +395,7 @@ namespace Reflector
                         ZaltefenCommonLogger.WriteLine("[UX] [Updates]    status code: " + httpResponse.StatusCode, ZaltefenCommonLogger.ZaltefenCommonLoggingLevel.SIMPLE);
                         ZaltefenCommonLogger.WriteLine("[UX] [Updates]    status desc: " + httpResponse.StatusDescription, ZaltefenCommonLogger.ZaltefenCommonLoggingLevel.SIMPLE);
                     }
+                    httpResponse.Close();
                 }
                 catch (Exception ex)
                 {

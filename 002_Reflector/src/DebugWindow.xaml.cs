@@ -68,6 +68,8 @@ namespace Reflector
             timer.Tick += TimerTick;
             timer.Interval = new TimeSpan(0, 0, 1);
             timer.Start();
+            // A running timer would keep polling and keep the closed window alive.
+            Closed += (s, args) => timer.Stop();
         }
         #endregion Private Methods
     }

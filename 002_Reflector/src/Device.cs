@@ -189,8 +189,10 @@ namespace Reflector
                 NotifyPropertyChanged("DeviceCategory");
                 NotifyPropertyChanged("DeviceInfo");
                 NotifyPropertyChanged("Id");
-                NotifyPropertyChanged("InitialWidth");
-                NotifyPropertyChanged("InitialHeight");
+                NotifyPropertyChanged("ClientInitialWidth");
+                NotifyPropertyChanged("ClientInitialHeight");
+                NotifyPropertyChanged("ClientCurrentWidth");
+                NotifyPropertyChanged("ClientCurrentHeight");
                 NotifyPropertyChanged("Name");
                 NotifyPropertyChanged("ClientDeviceStartupVisibility");
                 NotifyPropertyChanged("ClientIsEmphasized");

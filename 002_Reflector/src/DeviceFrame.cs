@@ -1446,7 +1446,7 @@ namespace Reflector
                 new DeviceFrame(DeviceTypes.Pixel2, DeviceColors.White, "Android/Pixel 2/Pixel2-white@2x.png", PIXEL2_PHONE_16_9_FRAMEINSETS, PIXEL2_PHONE_16_9_DISPLAYWIDTH, PIXEL2_PHONE_16_9_DISPLAYHEIGHT, PIXEL2_PHONE_CORNERRADIUS, PIXEL2_PHONE_16_9_FRAMEOUTSETS, false, CastDeviceRatio.RFCastDeviceRatio16_9),
                 new DeviceFrame(DeviceTypes.Pixel2XL, DeviceColors.Black, "Android/Pixel 2XL/Pixel2XL-black@2x.png", PIXEL2XL_PHONE_18_9_FRAMEINSETS, PIXEL2XL_PHONE_18_9_DISPLAYWIDTH, PIXEL2XL_PHONE_18_9_DISPLAYHEIGHT, PIXEL2XL_PHONE_CORNERRADIUS, PIXEL2XL_PHONE_18_9_FRAMEOUTSETS, true, CastDeviceRatio.RFCastDeviceRatio18_9),
                 new DeviceFrame(DeviceTypes.Pixel2XL, DeviceColors.White, "Android/Pixel 2XL/Pixel2XL-white@2x.png", PIXEL2XL_PHONE_18_9_FRAMEINSETS, PIXEL2XL_PHONE_18_9_DISPLAYWIDTH, PIXEL2XL_PHONE_18_9_DISPLAYHEIGHT, PIXEL2XL_PHONE_CORNERRADIUS, PIXEL2XL_PHONE_18_9_FRAMEOUTSETS, true, CastDeviceRatio.RFCastDeviceRatio18_9),
-                new DeviceFrame(DeviceTypes.PixelC, DeviceColors.Black, "Android/Pixel C/PixelC@2x.png", PIXELC_TABLET_64_45_FRAMEINSETS, PIXELC_TABLET_64_45_DISPLAYWIDTH, PIXELC_TABLET_64_45_DISPLAYHEIGHT, GALAXY_TABLET_CORNERRADIUS, PIXELC_TABLET_64_45_FRAMEOUTSETS, false, CastDeviceRatio.RFCastDeviceRatio64_45) };
+                new DeviceFrame(DeviceTypes.PixelC, DeviceColors.Black, "Android/Pixel C/PixelC@2x.png", PIXELC_TABLET_64_45_FRAMEINSETS, PIXELC_TABLET_64_45_DISPLAYWIDTH, PIXELC_TABLET_64_45_DISPLAYHEIGHT, PIXELC_TABLET_CORNERRADIUS, PIXELC_TABLET_64_45_FRAMEOUTSETS, false, CastDeviceRatio.RFCastDeviceRatio64_45) };
         }
 
         /// <summary>

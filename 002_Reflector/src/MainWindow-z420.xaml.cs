@@ -206,7 +206,7 @@ namespace Reflector
 				MainWindowInstance.HeaderAudioButton.IsEnabled = false;
 				MainWindowInstance.HeaderAudioSourceSelectionButton.Visibility = Visibility.Hidden;
 				MainWindowInstance.HeaderAudioSourceSelectionButton.IsEnabled = false;
-				MainWindowInstance.HeaderAudioSourceSelectionButton.ToolTip = Res.NoMicrophoneDetected;
+				MainWindowInstance.HeaderAudioButton.ToolTip = Res.NoMicrophoneDetected;
 			}
 		}
 
@@ -325,6 +325,7 @@ namespace Reflector
 				rfSl.rect.y = pos.Y;
 				rfSl.rect.width = size.X;
 				rfSl.rect.height = size.Y;
+				source.Dispose();
 				rfScreenLayout.Add(rfSl);
 			}
 
@@ -490,6 +491,7 @@ namespace Reflector
 					{
 						// A failure on one window is only logged, and the loop goes on to the
 						// rest.
+						dw.InProcessOfManuallySettingValue = false;
 						Zaltefen.Logger.V("Exception while updating device window with layout engine: " + ex.Message);
 					}
 

@@ -783,6 +783,7 @@ namespace Reflector
                 if (modernSettingsRegistry != null)
                 {
                     receiverKeyValue = modernSettingsRegistry.GetValue(MiracastPlayToReceiverAutoEnabledValue);
+                    modernSettingsRegistry.Dispose();
                 }
 
                 if (receiverKeyValue != null && receiverKeyValue is int)

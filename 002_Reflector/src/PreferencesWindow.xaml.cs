@@ -420,7 +420,7 @@ namespace Reflector
 
 		/// <summary>
 		/// A machine-level value fixes these checkboxes and disables them. LoadPreferences later
-		/// reassigns their IsChecked, so only the IsEnabled lock set here stays untouched.
+		/// reassigns their IsChecked to the same fixed values.
 		/// </summary>
 		private void CheckPreferenceOverrides()
 		{
@@ -563,9 +563,9 @@ namespace Reflector
 					}
 				}
 			}
-			// Only a value strictly between 1024 and 65535 is shown, so a stored 0 leaves the box
+			// Only a value the box allows, 1024 to 65535, is shown, so a stored 0 leaves the box
 			// empty. An empty box is saved as 0, so leaving it untouched keeps 0.
-			if (ReflectorSettings.CustomBaseAudioPort < MAXBASEPORT && ReflectorSettings.CustomBaseAudioPort > MINBASEPORT)
+			if (ReflectorSettings.CustomBaseAudioPort <= MAXBASEPORT && ReflectorSettings.CustomBaseAudioPort >= MINBASEPORT)
 			{
 				CustomBaseAudioPortTextBox.Text = ReflectorSettings.CustomBaseAudioPort.ToString();
 			}
@@ -724,7 +724,7 @@ namespace Reflector
 					break;
 				}
 			}
-			ShowQuickConnectWindowCheckBox.IsChecked = ReflectorSettings.ShowQuickConnectWindowOnStartup;
+			ShowQuickConnectWindowCheckBox.IsChecked = ReflectorSettings.ShowQuickConnectWindowOnStartup || ReflectorRegistrySettings.ShowQuickConnectAtStartup;
 			DesktopBackgroundRadioButton.IsChecked = ReflectorSettings.UseDesktopBackground;
 			UseClassicRendererCheckBox.IsChecked = ReflectorRegistrySettings.UseClassicRenderer;
 
@@ -1050,12 +1050,15 @@ namespace Reflector
 			ReflectorRegistrySettings.LaunchAtLogin = LaunchAtLoginCheckBox.IsChecked.Value;
 			ReflectorRegistrySettings.UseLocalization = UseLocalizationCheckBox.IsChecked.Value;
 
-			// When no machine-level value locks the renderer, RestartRequired is set on every
-			// save, whether or not the checkbox changed.
+			// When no machine-level value locks the renderer, RestartRequired is set when the
+			// checkbox differs from the running renderer.
 			if (!ReflectorRegistrySettings.UseClassicRendererSetInLocalMachine)
 			{
 				ReflectorRegistrySettings.UseClassicRenderer = UseClassicRendererCheckBox.IsChecked.Value;
-				RestartRequired = true;
+				if (UseClassicRendererCheckBox.IsChecked.Value != App.UseClassicRenderer)
+				{
+					RestartRequired = true;
+				}
 			}
 			SettingsNeedSaved = false;
 			// SaveNetworkInterfaces reads ReflectorSettings.UseSpecificNetworkInterfaces, so it

@@ -107,8 +107,8 @@ namespace Reflector {
             // Cleared before any close so that ForceClose takes its direct path.
             this.SaveFileDialogInstance = null;
 
-            // After an error message the flagged close is not carried out here.
-            if (!shouldShowDoneMessage) {
+            // A close flagged while the dialog was open is carried out after an error message too.
+            if (!shouldShowDoneMessage && !this.WaitingOnSaveToClose) {
                 return;
             }
 

@@ -1588,12 +1588,22 @@ namespace Reflector
                         // IPHONE6SPLUS.
                         MainWindow.SetValueInKVStore(key + "_FrameDeviceType", device.Frame.DeviceType.ToString().ToUpper(), true);
                         MainWindow.SetValueInKVStore(key + "_FrameDeviceColor", device.Frame.DeviceColor.ToString().ToUpper(), true);
-                        // An unknown ratio isn't written. On load the missing key leaves
+                        // An unknown ratio is written empty. On load the empty key leaves
                         // RFCastDeviceRatioUnknown, which is passed on to the frame lookup.
                         if (device.Frame.CastRatio != DeviceFrame.CastDeviceRatio.RFCastDeviceRatioUnknown)
                         {
                             MainWindow.SetValueInKVStore(key + "_FrameCastDeviceRatio", device.Frame.CastRatio.ToString().ToUpper(), true);
                         }
+                        else
+                        {
+                            MainWindow.SetValueInKVStore(key + "_FrameCastDeviceRatio", "", true);
+                        }
+                    }
+                    else
+                    {
+                        // Empty keys stop a frame saved earlier in this slot from loading onto
+                        // this device.
+                        MainWindow.SetValueInKVStore(key + "_FrameDeviceType", "", true);
                     }
 
                     MainWindow.SetValueInKVStore(key + "_Scaling", device.Scaling.ToString().ToUpper(), true);
@@ -1605,6 +1615,11 @@ namespace Reflector
                     {
                         MainWindow.SetValueInKVStore(key + "_DeviceWindowLeft", device.RememberedDeviceWindowLeft.ToString(), true);
                         MainWindow.SetValueInKVStore(key + "_DeviceWindowTop", device.RememberedDeviceWindowTop.ToString(), true);
+                    }
+                    else
+                    {
+                        MainWindow.SetValueInKVStore(key + "_DeviceWindowLeft", "", true);
+                        MainWindow.SetValueInKVStore(key + "_DeviceWindowTop", "", true);
                     }
 
                     i++;

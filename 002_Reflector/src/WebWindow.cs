@@ -192,9 +192,14 @@ namespace Reflector {
         
         /// <summary>
         /// Loads the url specified in a task on the UI thread so it can be called from
-        /// a nonUI thread.
+        /// a nonUI thread; such a call is handed to the UI thread before the version check.
         /// </summary>
         internal void LoadURL(string url) {
+            if (!this.Dispatcher.CheckAccess()) {
+                this.Dispatcher.BeginInvoke(new Action(() => LoadURL(url)));
+                return;
+            }
+
             // Empty or null URLs are ignored and use no retry.
             if (string.IsNullOrEmpty(url)) {
                 return;

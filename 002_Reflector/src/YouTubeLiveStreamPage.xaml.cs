@@ -554,8 +554,8 @@ namespace Reflector
             }
             catch (Exception ex)
             {
+                // liveBroadcast stays null, so the user is told below and can try again.
                 ZaltefenCommonLogger.WriteLine("Exception transitioning the status to live: " + ex.Message);
-                return;
             }
 
             if (liveBroadcast == null)
@@ -847,6 +847,7 @@ namespace Reflector
             // Binding attaches the new stream to the broadcast. Without it the broadcast has no
             // ingest to go active.
             liveBroadcastsBindRequest.StreamId = StreamId;
+            liveBroadcastInserted = null;
 
             try
             {
@@ -1111,6 +1112,7 @@ namespace Reflector
             bool? dialogResult = messageWindow.ShowDialog();
             if (dialogResult.GetValueOrDefault() && dialogResult.HasValue)
             {
+                bool wasLiveStreaming = MainWindow.IsLiveStreaming;
                 MainWindow.IsLiveStreaming = false;
 
                 if (InProcessOfAuthenticating)
@@ -1118,7 +1120,7 @@ namespace Reflector
                     CancelAuthentication();
                 }
 
-                if (InProcessOfSettingUpLiveStream || !MainWindow.IsLiveStreaming)
+                if (InProcessOfSettingUpLiveStream || !wasLiveStreaming)
                 {
                     CancelSetup();
                     MainWindow.SetIsLiveStreaming(false, false);
@@ -1126,7 +1128,11 @@ namespace Reflector
 
                 if (LiveStreamDataInstance.IsLiveStreamPrepared)
                 {
-                    EndLiveStream(true, true);
+                    // CancelSetup above has already asked for the end.
+                    if (!WasCancelled)
+                    {
+                        EndLiveStream(true, true);
+                    }
                     MainWindow.SetIsLiveStreaming(false, true);
                 }
 
@@ -1166,6 +1172,7 @@ namespace Reflector
                     byte[] byteArray = new byte[xamlStream.Stream.Length];
 
                     xamlStream.Stream.Read(byteArray, 0, byteArray.Length);
+                    xamlStream.Stream.Dispose();
 
                     try
                     {
