@@ -630,7 +630,7 @@ internal partial class Module1 {
         return IsEqualGUID(guidOne, guidOther) != 0;
     }
 
-    internal static unsafe int OnDefaultDeviceChanged(RFWinAudioInputNotificationClient* self, __MIDL___MIDL_itf_mmdeviceapi_0000_0000_0001 flow, __MIDL___MIDL_itf_mmdeviceapi_0000_0000_0002 role, char* pwstrDeviceId) {
+    internal static unsafe int OnDefaultDeviceChanged(RFWinAudioInputNotificationClient* self, EDataFlow flow, ERole role, char* pwstrDeviceId) {
         return 0;
     }
 

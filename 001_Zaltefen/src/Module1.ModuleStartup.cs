@@ -149,14 +149,15 @@ internal partial class Module1
   }
 
   /// <summary>
-  /// True when ffd() holds and dss is unset, or when ffe() holds, dsv is unset and native startup
-  /// is still uninitialized.
+  /// True when HasPerProcessInitializers() holds and PerProcessInitialized is unset, or when
+  /// HasNativeInitializers() holds, NativeInitialized is unset and native startup is still
+  /// uninitialized.
   /// </summary>
   [return: MarshalAs(UnmanagedType.U1)]
   [SecuritySafeCritical]
   internal static unsafe bool IsStartupPending()
   {
-    return (ffd() && !dss) || (ffe() && !dsv && __native_startup_state == __enative_startup_state.uninitialized);
+    return (HasPerProcessInitializers() && !PerProcessInitialized) || (HasNativeInitializers() && !NativeInitialized && __native_startup_state == __enative_startup_state.uninitialized);
   }
 
   [return: MarshalAs(UnmanagedType.U1)]
@@ -166,32 +167,32 @@ internal partial class Module1
   }
 
   /// <summary>
-  /// Clears ProgressLimit. While it is 0, OnUnloadEvent returns without doing anything.
+  /// Clears ModuleLoaded. While it is 0, OnUnloadEvent returns without doing anything.
   /// </summary>
-  internal static unsafe void ResetDsqCounter()
+  internal static unsafe void ResetModuleLoaded()
   {
-    ProgressLimit = 0;
+    ModuleLoaded = 0;
   }
 
   /// <summary>
-  /// Clears ProgressCounter, so the exchange in OnUnloadEvent can succeed once more.
+  /// Clears UnloadStarted, so the exchange in OnUnloadEvent can succeed once more.
   /// </summary>
-  internal static unsafe void ResetDsoCounter()
+  internal static unsafe void ResetUnloadStarted()
   {
-    ProgressCounter = 0;
+    UnloadStarted = 0;
   }
 
-  internal static unsafe void ClearDsfFlag()
+  internal static unsafe void ClearProgressActive()
   {
     IsProgressActive = false;
   }
 
-  internal static unsafe void ResetDsdState()
+  internal static unsafe void ResetCurrentProgressState()
   {
     CurrentProgressState = default(Progress.State);
   }
 
-  internal static unsafe void ResetDslState()
+  internal static unsafe void ResetTargetProgressState()
   {
     TargetProgressState = default(Progress.State);
   }
@@ -201,20 +202,20 @@ internal partial class Module1
     dst = default(Progress.State);
   }
 
-  internal static unsafe void ResetDsiState()
+  internal static unsafe void ResetPreviousProgressState()
   {
     PreviousProgressState = default(Progress.State);
   }
 
   /// <summary>
-  /// The failure message is stored before ffh runs, so a caller that reads the handle after an
-  /// exception gets this step's text.
+  /// The failure message is stored before InitializeDefaultAppDomain runs, so a caller that reads
+  /// the handle after an exception gets this step's text.
   /// </summary>
   [SecurityCritical]
   internal static unsafe void RegisterDefaultAppDomain(LanguageSupport* a)
   {
     SetHandleTarget((NativeHandleCell*) a, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
-    ffh();
+    InitializeDefaultAppDomain();
   }
 
   [DebuggerStepThrough]
@@ -232,21 +233,22 @@ internal partial class Module1
   }
 
   /// <summary>
-  /// dss and dsv are cleared on every call. _cexit runs and startup state returns to uninitialized
-  /// only while dte is set, and dte is then cleared so that part runs once.
+  /// PerProcessInitialized and NativeInitialized are cleared on every call. _cexit runs and startup
+  /// state returns to uninitialized only while NativeExitPending is set, and NativeExitPending is
+  /// then cleared so that part runs once.
   /// </summary>
   [SecurityCritical]
   internal static unsafe int ExitCleanupCallback(void* cookie)
   {
     _exit_callback();
-    dss = false;
-    if (dte)
+    PerProcessInitialized = false;
+    if (NativeExitPending)
     {
       _cexit();
       __native_startup_state = __enative_startup_state.uninitialized;
-      dte = false;
+      NativeExitPending = false;
     }
-    dsv = false;
+    NativeInitialized = false;
     return 0;
   }
 
@@ -255,21 +257,21 @@ internal partial class Module1
   [SecurityCritical]
   internal static void OnUnloadEvent(object source, EventArgs arguments)
   {
-    // The exchange sets ProgressCounter to 1, so only the first call after a reset gets past here.
-    if (ProgressLimit == 0 || Interlocked.Exchange(ref ProgressCounter, 1) != 0)
+    // The exchange sets UnloadStarted to 1, so only the first call after a reset gets past here.
+    if (ModuleLoaded == 0 || Interlocked.Exchange(ref UnloadStarted, 1) != 0)
       return;
-    // ffy runs only when this dropped the last load reference in dsw. The app exit callback runs
-    // either way.
-    bool failed = Interlocked.Decrement(ref dsw) == 0;
+    // CleanupModule runs only when this dropped the last load reference in LoadReferences. The app
+    // exit callback runs either way.
+    bool failed = Interlocked.Decrement(ref LoadReferences) == 0;
     RunAppExitCallback();
     if (!failed)
       return;
-    ffy();
+    CleanupModule();
   }
 
   /// <summary>
-  /// Undoes the dsw increment made by LoadNativeModule. Any exception raised here is rethrown
-  /// wrapped together with innerException, the load failure that led here.
+  /// Undoes the LoadReferences increment made by LoadNativeModule. Any exception raised here is
+  /// rethrown wrapped together with innerException, the load failure that led here.
   /// </summary>
   [SecurityCritical]
   [DebuggerStepThrough]
@@ -278,11 +280,11 @@ internal partial class Module1
   {
     try
     {
-      bool flag = Interlocked.Decrement(ref dsw) == 0;
+      bool flag = Interlocked.Decrement(ref LoadReferences) == 0;
       RunAppExitCallback();
       if (!flag)
         return;
-      ffy();
+      CleanupModule();
     }
     catch (Exception ex)
     {
@@ -326,10 +328,10 @@ internal partial class Module1
       }
       finally
       {
-        Interlocked.Increment(ref dsw);
+        Interlocked.Increment(ref LoadReferences);
         flag = true;
       }
-      ffv(a);
+      InitializeModule(a);
     }
     catch (Exception ex)
     {
@@ -394,15 +396,15 @@ internal partial class Module1
   }
 
   /// <summary>
-  /// Returns the GCHandle boxed, or null when ContextHandle is unset.
+  /// Returns the GCHandle boxed, or null when LockHandle is unset.
   /// </summary>
   [DebuggerStepThrough]
   [SecurityCritical]
   internal static unsafe ValueType GetStoredValue()
   {
-    if (ContextHandle != null)
+    if (LockHandle != null)
     {
-      IntPtr num = new IntPtr(ContextHandle);
+      IntPtr num = new IntPtr(LockHandle);
       return (ValueType) GCHandle.FromIntPtr(num);
     }
     return (ValueType) null;
@@ -412,8 +414,8 @@ internal partial class Module1
   [SecurityCritical]
   internal static unsafe void SetStoredValue(object value)
   {
-    ContextHandle = null;
-    fgk(value);
+    LockHandle = null;
+    ConstructLock(value);
   }
 
   [SecuritySafeCritical]
@@ -421,7 +423,7 @@ internal partial class Module1
   [return: MarshalAs(UnmanagedType.U1)]
   internal static bool HasLockObject()
   {
-    return fgl() != null;
+    return GetLockObject() != null;
   }
 
   /// <summary>
@@ -435,34 +437,34 @@ internal partial class Module1
     if (!HasLockObject())
     {
       SetStoredValue(new object());
-      ExitCounter = 0;
+      LockReferences = 0;
     }
-    ExitCounter = ExitCounter + 1;
+    LockReferences = LockReferences + 1;
   }
 
   [SecurityCritical]
   [DebuggerStepThrough]
   internal static void ReleaseLockCount()
   {
-    // fgm runs only when the count falls back to 0.
-    ExitCounter = ExitCounter - 1;
-    if (ExitCounter != 0)
+    // DestroyLock runs only when the count falls back to 0.
+    LockReferences = LockReferences - 1;
+    if (LockReferences != 0)
       return;
-    fgm();
+    DestroyLock();
   }
 
   [SecurityCritical]
   [DebuggerStepThrough]
   internal static void EnterLockMonitor()
   {
-    Monitor.Enter(fgl());
+    Monitor.Enter(GetLockObject());
   }
 
   [DebuggerStepThrough]
   [SecurityCritical]
   internal static void ExitLockMonitor()
   {
-    Monitor.Exit(fgl());
+    Monitor.Exit(GetLockObject());
   }
 
   /// <summary>
@@ -514,8 +516,8 @@ internal partial class Module1
   }
 
   /// <summary>
-  /// 256 bytes give 32 slots of 8 bytes, matching duz = 32. Begin equal to end means the list is
-  /// empty. Returns 1 only when the list was set up, and 0 otherwise.
+  /// 256 bytes give 32 slots of 8 bytes, matching __exit_list_size = 32. Begin equal to end means
+  /// the list is empty. Returns 1 only when the list was set up, and 0 otherwise.
   /// </summary>
   [SecurityCritical]
   [DebuggerStepThrough]
@@ -526,9 +528,9 @@ internal partial class Module1
     if (BeginLockScope() == flag)
     {
       IntPtr num2 = Marshal.AllocHGlobal(256);
-      dva = (delegate*<void>*) EncodePointer(num2.ToPointer());
-      dvb = dva;
-      duz = 32UL;
+      __onexitbegin_m = (delegate*<void>*) EncodePointer(num2.ToPointer());
+      __onexitend_m = __onexitbegin_m;
+      __exit_list_size = 32UL;
       num1 = 1;
     }
     return num1;

@@ -188,7 +188,7 @@ internal partial class Module1 {
             // If construction throws, the raw allocation is deleted before rethrowing so it does
             // not leak.
             try {
-                created = ezq(memory);
+                created = DirectX11RendererWrapper_ctor(memory);
             } catch {
                 delete((void*)memory);
                 throw;
@@ -199,7 +199,7 @@ internal partial class Module1 {
     }
 
     internal static unsafe void DisposeRendererWrapper(DirectX11RendererWrapper* wrapper) {
-        ezw(wrapper);
+        DirectX11RendererWrapper_dtor(wrapper);
     }
 
     #region Callback setup
@@ -386,7 +386,7 @@ internal partial class Module1 {
         if (serverWrapper.useClassicRenderer)
             RFD3DRenderManagerSetMirroringShowBlankScreen(serverWrapper.classicRenderManager, clientIndex, true);
         else
-            fjb(serverWrapper.renderManager, clientIndex);
+            RFD3DWin78RenderManagerShowMirroringBlankScreen(serverWrapper.renderManager, clientIndex);
     }
 
     #endregion

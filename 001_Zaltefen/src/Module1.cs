@@ -107,13 +107,13 @@ internal partial class Module1
 
 	internal unsafe static msclr.interop.details.bp* AllocateBuffer(msclr.interop.details.bp* self, ulong _size)
 	{
-		*(long*)self = (long)Module1.fha(_size);
+		*(long*)self = (long)Module1.NewArray(_size);
 		return (msclr.interop.details.bp*)self;
 	}
 
 	internal unsafe static void FreeBuffer(msclr.interop.details.bp* self)
 	{
-		Module1.fgz(*(long*)self);
+		Module1.DeleteArray(*(long*)self);
 	}
 
 	internal unsafe static sbyte* GetBufferPointer(msclr.interop.details.bp* self)
@@ -206,7 +206,7 @@ internal partial class Module1
 		int result = 0;
 		// Returns 0 when the call succeeds and a failure HRESULT built from GetLastError when it
 		// returns 0.
-		if (Module1.fhb((_RTL_CRITICAL_SECTION*)self, 0U, 0U) == 0)
+		if (Module1.InitializeCriticalSectionEx((_RTL_CRITICAL_SECTION*)self, 0U, 0U) == 0)
 		{
 			errorCode = Module1.GetLastError();
 			uint hresult;
@@ -324,7 +324,7 @@ internal partial class Module1
 
 	internal unsafe static void RegisterAtExit()
 	{
-		Module1._atexit_m(&Module1.eao);
+		Module1._atexit_m(&Module1.ExitAtlModule);
 	}
 
 	internal unsafe static ATL.IAtlStringMgr* CastStringMgr(ATL.CAtlStringMgr* self)
@@ -335,15 +335,15 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool InitializeAtl()
 	{
-		Module1.eaw();
+		Module1.InitializeAtlModule();
 		return true;
 	}
 
 	internal unsafe static void MarkAtlInitialized()
 	{
-		Module1.eaw();
-		// The flag is set only after eaw returns, so it stays false if eaw throws.
-		Module1.apb = true;
+		Module1.InitializeAtlModule();
+		// The flag is set only after InitializeAtlModule returns, so it stays false if it throws.
+		Module1.AtlModuleInitialized = true;
 	}
 
 	internal unsafe static int TryAddUInt64(ulong* ptResult, ulong tLeft, ulong tRight)
@@ -507,7 +507,7 @@ internal partial class Module1
 
 	internal unsafe static void ResetGu(ATL.GuValue* self)
 	{
-		Module1.ebq(self);
+		Module1.ResetGuValue(self);
 	}
 
 	internal static int AlignSize(int n, uint nAlign)
@@ -631,7 +631,7 @@ internal partial class Module1
 
 	internal unsafe static sbyte* strstr(sbyte* _Str, sbyte* _SubStr)
 	{
-		return Module1.hpm(_Str, _SubStr);
+		return Module1.FindSubstring(_Str, _SubStr);
 	}
 
 	/// <summary>
@@ -665,7 +665,7 @@ internal partial class Module1
 
 	internal unsafe static void ThrowRuntimeError(std.runtime_error* self)
 	{
-		Module1.fhl((std.exception*)self);
+		Module1.ThrowStdException((std.exception*)self);
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -687,17 +687,17 @@ internal partial class Module1
 
 	internal unsafe static void ThrowSystemError(std._System_error* self)
 	{
-		Module1.fhl((std.exception*)self);
+		Module1.ThrowStdException((std.exception*)self);
 	}
 
 	internal unsafe static void ThrowSystemErrorEx(std.system_error* self)
 	{
-		Module1.fhl((std.exception*)self);
+		Module1.ThrowStdException((std.exception*)self);
 	}
 
 	internal unsafe static void ThrowIosFailure(std.ios_base.failure* self)
 	{
-		Module1.fhl((std.exception*)self);
+		Module1.ThrowStdException((std.exception*)self);
 	}
 
 	internal unsafe static std._Ignore* ReturnIgnore(std._Ignore* self)
@@ -732,7 +732,7 @@ internal partial class Module1
 
 	internal unsafe static void ReleaseSz(std.OpaqueBlock32* self)
 	{
-		Module1.efr(self, true, 0UL);
+		Module1.TidyString(self, true, 0UL);
 	}
 
 	internal unsafe static std.ValueHandleC* GetAllocatorSelf(std.ValueHandleC* self)
@@ -794,14 +794,14 @@ internal partial class Module1
 	internal unsafe static sbyte* AllocateVi(std.ValueHandleB* self, ulong _Count)
 	{
 		void* ptr = null;
-		// A zero count returns null without allocating. If new returns null, fhm is called and
+		// A zero count returns null without allocating. If new returns null, ThrowBadAlloc is called and
 		// null is still returned.
 		if (_Count != 0UL)
 		{
 			ptr = Module1.@new(_Count);
 			if (ptr == null)
 			{
-				Module1.fhm();
+				Module1.ThrowBadAlloc();
 				return null;
 			}
 		}
@@ -827,7 +827,7 @@ internal partial class Module1
 			ptr = Module1.@new(_Count);
 			if (ptr == null)
 			{
-				Module1.fhm();
+				Module1.ThrowBadAlloc();
 				return null;
 			}
 		}
@@ -890,7 +890,7 @@ internal partial class Module1
 			ptr = Module1.@new(_Count);
 			if (ptr == null)
 			{
-				Module1.fhm();
+				Module1.ThrowBadAlloc();
 				return null;
 			}
 		}
@@ -1052,7 +1052,7 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static void* ReleaseStringOwned(std.OpaqueBlock32* self, uint flags)
 	{
-		Module1.efr(self, true, 0UL);
+		Module1.TidyString(self, true, 0UL);
 		if ((flags & 1U) != 0U)
 		{
 			Module1.delete((void*)self);
@@ -1093,12 +1093,12 @@ internal partial class Module1
 
 	internal unsafe static std.OpaqueBlock32* CreateStringOnArena(google.protobuf.Arena* arena)
 	{
-		return Module1.esy(arena);
+		return Module1.NewArenaString(arena);
 	}
 
 	internal unsafe static std.OpaqueBlock32* CreateStringOnArenaCopy(std.OpaqueBlock32* source, google.protobuf.Arena* arena)
 	{
-		return Module1.esy(arena);
+		return Module1.NewArenaString(arena);
 	}
 
 	internal unsafe static void DeleteStringIfUnowned(std.OpaqueBlock32* value, google.protobuf.Arena* arena)
@@ -1107,7 +1107,7 @@ internal partial class Module1
 		// deleted here.
 		if (arena == null && value != null)
 		{
-			Module1.efr(value, true, 0UL);
+			Module1.TidyString(value, true, 0UL);
 			Module1.delete((void*)value);
 		}
 	}
@@ -1129,7 +1129,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool ParseStringField(google.protobuf.io.CodedInputStream* input, std.OpaqueBlock32* value)
 	{
-		return Module1.fik(input, value);
+		return Module1.ReadString(input, value);
 	}
 
 	internal unsafe static google.protobuf.@internal.AuxillaryParseTableField* ReturnAuxField(google.protobuf.@internal.AuxillaryParseTableField* self)
@@ -1183,13 +1183,13 @@ internal partial class Module1
 
 	internal unsafe static void ReleaseMetadata(google.protobuf.@internal.InternalMetadataWithArenaLite* self)
 	{
-		Module1.ers((google.protobuf.@internal.InternalMetadata*)self);
+		Module1.DestroyMetadata((google.protobuf.@internal.InternalMetadata*)self);
 	}
 
 	internal unsafe static extensions.core_api.cast_channel.CastMessage* CreateCastMessage(extensions.core_api.cast_channel.CastMessage* self, google.protobuf.Arena* arena)
 	{
 		// The message is always allocated with the heap new, even when an arena is given. The size
-		// 72 must match the message layout that enr constructs into.
+		// 72 must match the message layout that ConstructCastMessage constructs into.
 		void* ptr = Module1.@new(72UL);
 		extensions.core_api.cast_channel.CastMessage* result;
 		bool flag = false;
@@ -1197,7 +1197,7 @@ internal partial class Module1
 		{
 			if (ptr != null)
 			{
-				result = Module1.enr((extensions.core_api.cast_channel.CastMessage*)ptr);
+				result = Module1.ConstructCastMessage((extensions.core_api.cast_channel.CastMessage*)ptr);
 			}
 			else
 			{
@@ -1214,26 +1214,26 @@ internal partial class Module1
 				Module1.delete(ptr);
 			}
 		}
-		// Only with a non-null arena is the object passed on through eth. With a null arena the
+		// Only with a non-null arena is the object passed on through OwnOnArena. With a null arena the
 		// caller holds the only pointer.
 		if (arena != null)
 		{
-			Module1.eth(arena, result);
+			Module1.OwnOnArena(arena, result);
 		}
 		return result;
 	}
 
 	internal unsafe static void MergeCastMessageFrom(extensions.core_api.cast_channel.CastMessage* self, google.protobuf.MessageLite* from)
 	{
-		Module1.eoh(self, (extensions.core_api.cast_channel.CastMessage*)from);
+		Module1.MergeFrom(self, (extensions.core_api.cast_channel.CastMessage*)from);
 	}
 
 	internal unsafe static void SwapCastMessage(extensions.core_api.cast_channel.CastMessage* self, extensions.core_api.cast_channel.CastMessage* other)
 	{
-		// A self-swap is skipped, so eol never sees the same message on both sides.
+		// A self-swap is skipped, so InternalSwap never sees the same message on both sides.
 		if ((nint)other != (nint)self)
 		{
-			Module1.eol(self, other);
+			Module1.InternalSwap(self, other);
 		}
 	}
 
@@ -1247,7 +1247,7 @@ internal partial class Module1
 		{
 			if (ptr != null)
 			{
-				result = Module1.eon((extensions.core_api.cast_channel.AuthChallenge*)ptr);
+				result = Module1.ConstructAuthChallenge((extensions.core_api.cast_channel.AuthChallenge*)ptr);
 			}
 			else
 			{
@@ -1264,14 +1264,14 @@ internal partial class Module1
 		}
 		if (arena != null)
 		{
-			Module1.etl(arena, result);
+			Module1.OwnOnArena(arena, result);
 		}
 		return result;
 	}
 
 	internal unsafe static void MergeAuthChallengeFrom(extensions.core_api.cast_channel.AuthChallenge* self, google.protobuf.MessageLite* from)
 	{
-		Module1.eoz(self, (extensions.core_api.cast_channel.AuthChallenge*)from);
+		Module1.MergeFrom(self, (extensions.core_api.cast_channel.AuthChallenge*)from);
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -1284,7 +1284,7 @@ internal partial class Module1
 	{
 		if ((nint)other != (nint)self)
 		{
-			Module1.epd(self, other);
+			Module1.InternalSwap(self, other);
 		}
 	}
 
@@ -1298,7 +1298,7 @@ internal partial class Module1
 		{
 			if (ptr != null)
 			{
-				result = Module1.epf((extensions.core_api.cast_channel.AuthResponse*)ptr);
+				result = Module1.ConstructAuthResponse((extensions.core_api.cast_channel.AuthResponse*)ptr);
 			}
 			else
 			{
@@ -1315,21 +1315,21 @@ internal partial class Module1
 		}
 		if (arena != null)
 		{
-			Module1.etn(arena, result);
+			Module1.OwnOnArena(arena, result);
 		}
 		return result;
 	}
 
 	internal unsafe static void MergeAuthResponseFrom(extensions.core_api.cast_channel.AuthResponse* self, google.protobuf.MessageLite* from)
 	{
-		Module1.eps(self, (extensions.core_api.cast_channel.AuthResponse*)from);
+		Module1.MergeFrom(self, (extensions.core_api.cast_channel.AuthResponse*)from);
 	}
 
 	internal unsafe static void SwapAuthResponse(extensions.core_api.cast_channel.AuthResponse* self, extensions.core_api.cast_channel.AuthResponse* other)
 	{
 		if ((nint)other != (nint)self)
 		{
-			Module1.epw(self, other);
+			Module1.InternalSwap(self, other);
 		}
 	}
 
@@ -1347,7 +1347,7 @@ internal partial class Module1
 		{
 			if (ptr != null)
 			{
-				result = Module1.epy((extensions.core_api.cast_channel.AuthError*)ptr);
+				result = Module1.ConstructAuthError((extensions.core_api.cast_channel.AuthError*)ptr);
 			}
 			else
 			{
@@ -1364,21 +1364,21 @@ internal partial class Module1
 		}
 		if (arena != null)
 		{
-			Module1.etp(arena, result);
+			Module1.OwnOnArena(arena, result);
 		}
 		return result;
 	}
 
 	internal unsafe static void MergeAuthErrorFrom(extensions.core_api.cast_channel.AuthError* self, google.protobuf.MessageLite* from)
 	{
-		Module1.eqk(self, (extensions.core_api.cast_channel.AuthError*)from);
+		Module1.MergeFrom(self, (extensions.core_api.cast_channel.AuthError*)from);
 	}
 
 	internal unsafe static void SwapAuthError(extensions.core_api.cast_channel.AuthError* self, extensions.core_api.cast_channel.AuthError* other)
 	{
 		if ((nint)other != (nint)self)
 		{
-			Module1.eqo(self, other);
+			Module1.InternalSwap(self, other);
 		}
 	}
 
@@ -1392,7 +1392,7 @@ internal partial class Module1
 		{
 			if (ptr != null)
 			{
-				result = Module1.eqq((extensions.core_api.cast_channel.DeviceAuthMessage*)ptr);
+				result = Module1.ConstructDeviceAuthMessage((extensions.core_api.cast_channel.DeviceAuthMessage*)ptr);
 			}
 			else
 			{
@@ -1409,13 +1409,13 @@ internal partial class Module1
 		}
 		if (arena != null)
 		{
-			Module1.etr(arena, result);
+			Module1.OwnOnArena(arena, result);
 		}
 		return result;
 	}
 
 	internal unsafe static void MergeDeviceAuthMessageFrom(extensions.core_api.cast_channel.DeviceAuthMessage* self, google.protobuf.MessageLite* from)
 	{
-		Module1.erc(self, (extensions.core_api.cast_channel.DeviceAuthMessage*)from);
+		Module1.MergeFrom(self, (extensions.core_api.cast_channel.DeviceAuthMessage*)from);
 	}
 }

@@ -249,7 +249,7 @@ internal unsafe partial class Module1 {
 	/// <summary>
 	/// Shows the blank screen in a client's mirroring renderer.
 	/// </summary>
-	internal static void fjb(RFDX11RenderManager* m, int clientIndex) {
+	internal static void RFD3DWin78RenderManagerShowMirroringBlankScreen(RFDX11RenderManager* m, int clientIndex) {
 		EngineRenderer renderer = RenderManager(m).Renderer(false, clientIndex);
 		if (renderer != null)
 			renderer.Blank = true;
@@ -258,7 +258,7 @@ internal unsafe partial class Module1 {
 	/// <summary>
 	/// Constructs a renderer wrapper in the memory given, which this engine keeps zeroed.
 	/// </summary>
-	internal static DirectX11RendererWrapper* ezq(DirectX11RendererWrapper* memory) {
+	internal static DirectX11RendererWrapper* DirectX11RendererWrapper_ctor(DirectX11RendererWrapper* memory) {
 		for (int i = 0; i < sizeof(DirectX11RendererWrapper); i++)
 			((byte*)memory)[i] = 0;
 		return memory;
@@ -267,6 +267,6 @@ internal unsafe partial class Module1 {
 	/// <summary>
 	/// The wrapper holds nothing to release; its memory stays with whoever allocated it.
 	/// </summary>
-	internal static void ezw(DirectX11RendererWrapper* wrapper) {
+	internal static void DirectX11RendererWrapper_dtor(DirectX11RendererWrapper* wrapper) {
 	}
 }

@@ -7,17 +7,17 @@ using System;
 using System.Runtime.InteropServices;
 
 internal unsafe partial class Module1 {
-	internal static bool apb;
+	internal static bool AtlModuleInitialized;
 	internal static uint __native_dllmain_reason = uint.MaxValue;
 	internal static __enative_startup_state __native_startup_state;
-	internal static bool dss, dsv, dsu, dte;
-	internal static int dsw;
-	internal static int ProgressLimit, ProgressCounter, ExitCounter;
+	internal static bool PerProcessInitialized, NativeInitialized, dsu, NativeExitPending;
+	internal static int LoadReferences;
+	internal static int ModuleLoaded, UnloadStarted, LockReferences;
 	internal static bool IsProgressActive;
 	internal static Progress.State CurrentProgressState, TargetProgressState, PreviousProgressState, dst;
-	internal static void* ContextHandle;
-	internal static delegate*<void>* dva, dvb, __onexitbegin_app_domain, __onexitend_app_domain;
-	internal static ulong duz, __exit_list_size_app_domain;
+	internal static void* LockHandle;
+	internal static delegate*<void>* __onexitbegin_m, __onexitend_m, __onexitbegin_app_domain, __onexitend_app_domain;
+	internal static ulong __exit_list_size, __exit_list_size_app_domain;
 
 	/// <summary>
 	/// operator new: a zeroed block of size bytes.
@@ -57,13 +57,13 @@ internal unsafe partial class Module1 {
 	/// <summary>
 	/// ATL's exit and start-up steps and its reset of a GuValue: the stand-in ATL keeps no state.
 	/// </summary>
-	internal static void eao() {
+	internal static void ExitAtlModule() {
 	}
 
-	internal static void eaw() {
+	internal static void InitializeAtlModule() {
 	}
 
-	internal static void ebq(ATL.GuValue* self) {
+	internal static void ResetGuValue(ATL.GuValue* self) {
 	}
 
 	/// <summary>
@@ -71,7 +71,7 @@ internal unsafe partial class Module1 {
 	/// newSize characters (fewer than 16), and leaves the block a short string of newSize
 	/// characters.
 	/// </summary>
-	internal static void efr(std.OpaqueBlock32* self, bool built, ulong newSize) {
+	internal static void TidyString(std.OpaqueBlock32* self, bool built, ulong newSize) {
 		ulong* words = (ulong*)self;
 		if (built && words[3] >= 16) {
 			sbyte* heap = (sbyte*)words[0];
@@ -84,7 +84,7 @@ internal unsafe partial class Module1 {
 	}
 
 	static void AssignString(std.OpaqueBlock32* to, sbyte* chars, ulong count) {
-		efr(to, true, 0UL);
+		TidyString(to, true, 0UL);
 		ulong* words = (ulong*)to;
 		sbyte* target = (sbyte*)to;
 		if (count >= 16) {
@@ -97,25 +97,25 @@ internal unsafe partial class Module1 {
 		words[2] = count;
 	}
 
-	internal static void* fha(ulong size) {
+	internal static void* NewArray(ulong size) {
 		return Marshal.AllocHGlobal((IntPtr)(long)size).ToPointer();
 	}
 
-	internal static void fgz(void* p) {
+	internal static void DeleteArray(void* p) {
 		Marshal.FreeHGlobal((IntPtr)p);
 	}
 
-	internal static void fgz(long p) {
+	internal static void DeleteArray(long p) {
 		Marshal.FreeHGlobal((IntPtr)p);
 	}
 
-	[DllImport("kernel32.dll", EntryPoint = "InitializeCriticalSectionEx", SetLastError = true)]
-	internal static extern int fhb(_RTL_CRITICAL_SECTION* cs, uint spinCount, uint flags);
+	[DllImport("kernel32.dll", SetLastError = true)]
+	internal static extern int InitializeCriticalSectionEx(_RTL_CRITICAL_SECTION* cs, uint spinCount, uint flags);
 
 	/// <summary>
 	/// Throws the standard exception, with the message its what pointer holds.
 	/// </summary>
-	internal static void fhl(std.exception* e) {
+	internal static void ThrowStdException(std.exception* e) {
 		sbyte* what = ((sbyte**)e)[1];
 		throw new SEHException(what != null ? new string(what) : "Unknown exception");
 	}
@@ -123,14 +123,14 @@ internal unsafe partial class Module1 {
 	/// <summary>
 	/// The allocator's failure: throws as a failed operator new does.
 	/// </summary>
-	internal static void fhm() {
+	internal static void ThrowBadAlloc() {
 		throw new OutOfMemoryException();
 	}
 
 	/// <summary>
 	/// strstr: the first place sub occurs in s, or null.
 	/// </summary>
-	internal static sbyte* hpm(sbyte* s, sbyte* sub) {
+	internal static sbyte* FindSubstring(sbyte* s, sbyte* sub) {
 		for (; ; s++) {
 			int i = 0;
 			while (sub[i] != 0 && s[i] == sub[i])
@@ -145,7 +145,7 @@ internal unsafe partial class Module1 {
 	/// <summary>
 	/// A new empty string. The stand-in arena owns nothing, so the string is on the heap.
 	/// </summary>
-	internal static std.OpaqueBlock32* esy(google.protobuf.Arena* arena) {
+	internal static std.OpaqueBlock32* NewArenaString(google.protobuf.Arena* arena) {
 		std.OpaqueBlock32* value = (std.OpaqueBlock32*)@new((ulong)sizeof(std.OpaqueBlock32));
 		std.OpaqueBlock32.InitializeBlock(value);
 		return value;
@@ -162,7 +162,7 @@ internal unsafe partial class Module1 {
 	/// Reads a length-delimited string field: a varint length, then that many bytes, into value.
 	/// False when the input ends early.
 	/// </summary>
-	internal static bool fik(google.protobuf.io.CodedInputStream* input, std.OpaqueBlock32* value) {
+	internal static bool ReadString(google.protobuf.io.CodedInputStream* input, std.OpaqueBlock32* value) {
 		byte** stream = (byte**)input;
 		byte* p = stream[0];
 		ulong length = 0;
@@ -184,131 +184,131 @@ internal unsafe partial class Module1 {
 	/// <summary>
 	/// The metadata holds no unknown fields here, so there is nothing to release.
 	/// </summary>
-	internal static void ers(google.protobuf.@internal.InternalMetadata* m) {
+	internal static void DestroyMetadata(google.protobuf.@internal.InternalMetadata* m) {
 	}
 
 	// The Cast channel messages: the wrapper sets none of their fields, so a zeroed block is a
 	// constructed message, a merge has nothing to copy, and the stand-in arena takes no ownership.
-	internal static extensions.core_api.cast_channel.CastMessage* enr(extensions.core_api.cast_channel.CastMessage* p) {
+	internal static extensions.core_api.cast_channel.CastMessage* ConstructCastMessage(extensions.core_api.cast_channel.CastMessage* p) {
 		return p;
 	}
 
-	internal static void eth(google.protobuf.Arena* a, extensions.core_api.cast_channel.CastMessage* p) {
+	internal static void OwnOnArena(google.protobuf.Arena* a, extensions.core_api.cast_channel.CastMessage* p) {
 	}
 
-	internal static void eoh(extensions.core_api.cast_channel.CastMessage* a, extensions.core_api.cast_channel.CastMessage* b) {
+	internal static void MergeFrom(extensions.core_api.cast_channel.CastMessage* a, extensions.core_api.cast_channel.CastMessage* b) {
 	}
 
-	internal static void eol(extensions.core_api.cast_channel.CastMessage* a, extensions.core_api.cast_channel.CastMessage* b) {
+	internal static void InternalSwap(extensions.core_api.cast_channel.CastMessage* a, extensions.core_api.cast_channel.CastMessage* b) {
 		extensions.core_api.cast_channel.CastMessage t = *a;
 		*a = *b;
 		*b = t;
 	}
 
-	internal static extensions.core_api.cast_channel.AuthChallenge* eon(extensions.core_api.cast_channel.AuthChallenge* p) {
+	internal static extensions.core_api.cast_channel.AuthChallenge* ConstructAuthChallenge(extensions.core_api.cast_channel.AuthChallenge* p) {
 		return p;
 	}
 
-	internal static void etl(google.protobuf.Arena* a, extensions.core_api.cast_channel.AuthChallenge* p) {
+	internal static void OwnOnArena(google.protobuf.Arena* a, extensions.core_api.cast_channel.AuthChallenge* p) {
 	}
 
-	internal static void eoz(extensions.core_api.cast_channel.AuthChallenge* a, extensions.core_api.cast_channel.AuthChallenge* b) {
+	internal static void MergeFrom(extensions.core_api.cast_channel.AuthChallenge* a, extensions.core_api.cast_channel.AuthChallenge* b) {
 	}
 
-	internal static void epd(extensions.core_api.cast_channel.AuthChallenge* a, extensions.core_api.cast_channel.AuthChallenge* b) {
+	internal static void InternalSwap(extensions.core_api.cast_channel.AuthChallenge* a, extensions.core_api.cast_channel.AuthChallenge* b) {
 		extensions.core_api.cast_channel.AuthChallenge t = *a;
 		*a = *b;
 		*b = t;
 	}
 
-	internal static extensions.core_api.cast_channel.AuthResponse* epf(extensions.core_api.cast_channel.AuthResponse* p) {
+	internal static extensions.core_api.cast_channel.AuthResponse* ConstructAuthResponse(extensions.core_api.cast_channel.AuthResponse* p) {
 		return p;
 	}
 
-	internal static void etn(google.protobuf.Arena* a, extensions.core_api.cast_channel.AuthResponse* p) {
+	internal static void OwnOnArena(google.protobuf.Arena* a, extensions.core_api.cast_channel.AuthResponse* p) {
 	}
 
-	internal static void eps(extensions.core_api.cast_channel.AuthResponse* a, extensions.core_api.cast_channel.AuthResponse* b) {
+	internal static void MergeFrom(extensions.core_api.cast_channel.AuthResponse* a, extensions.core_api.cast_channel.AuthResponse* b) {
 	}
 
-	internal static void epw(extensions.core_api.cast_channel.AuthResponse* a, extensions.core_api.cast_channel.AuthResponse* b) {
+	internal static void InternalSwap(extensions.core_api.cast_channel.AuthResponse* a, extensions.core_api.cast_channel.AuthResponse* b) {
 		extensions.core_api.cast_channel.AuthResponse t = *a;
 		*a = *b;
 		*b = t;
 	}
 
-	internal static extensions.core_api.cast_channel.AuthError* epy(extensions.core_api.cast_channel.AuthError* p) {
+	internal static extensions.core_api.cast_channel.AuthError* ConstructAuthError(extensions.core_api.cast_channel.AuthError* p) {
 		return p;
 	}
 
-	internal static void etp(google.protobuf.Arena* a, extensions.core_api.cast_channel.AuthError* p) {
+	internal static void OwnOnArena(google.protobuf.Arena* a, extensions.core_api.cast_channel.AuthError* p) {
 	}
 
-	internal static void eqk(extensions.core_api.cast_channel.AuthError* a, extensions.core_api.cast_channel.AuthError* b) {
+	internal static void MergeFrom(extensions.core_api.cast_channel.AuthError* a, extensions.core_api.cast_channel.AuthError* b) {
 	}
 
-	internal static void eqo(extensions.core_api.cast_channel.AuthError* a, extensions.core_api.cast_channel.AuthError* b) {
+	internal static void InternalSwap(extensions.core_api.cast_channel.AuthError* a, extensions.core_api.cast_channel.AuthError* b) {
 		extensions.core_api.cast_channel.AuthError t = *a;
 		*a = *b;
 		*b = t;
 	}
 
-	internal static extensions.core_api.cast_channel.DeviceAuthMessage* eqq(extensions.core_api.cast_channel.DeviceAuthMessage* p) {
+	internal static extensions.core_api.cast_channel.DeviceAuthMessage* ConstructDeviceAuthMessage(extensions.core_api.cast_channel.DeviceAuthMessage* p) {
 		return p;
 	}
 
-	internal static void etr(google.protobuf.Arena* a, extensions.core_api.cast_channel.DeviceAuthMessage* p) {
+	internal static void OwnOnArena(google.protobuf.Arena* a, extensions.core_api.cast_channel.DeviceAuthMessage* p) {
 	}
 
-	internal static void erc(extensions.core_api.cast_channel.DeviceAuthMessage* a, extensions.core_api.cast_channel.DeviceAuthMessage* b) {
+	internal static void MergeFrom(extensions.core_api.cast_channel.DeviceAuthMessage* a, extensions.core_api.cast_channel.DeviceAuthMessage* b) {
 	}
 
 	// The C++/CLI module start-up and exit. This module has no native or per-process
 	// initializers, so only the app domain's set-up and unload registration run.
-	internal static bool ffd() {
+	internal static bool HasPerProcessInitializers() {
 		return false;
 	}
 
-	internal static bool ffe() {
+	internal static bool HasNativeInitializers() {
 		return false;
 	}
 
-	internal static void ffh() {
+	internal static void InitializeDefaultAppDomain() {
 	}
 
 	/// <summary>
 	/// The module load's steps after the load reference is taken; once they pass, OnUnloadEvent
 	/// acts.
 	/// </summary>
-	internal static void ffv(LanguageSupport* a) {
+	internal static void InitializeModule(LanguageSupport* a) {
 		RegisterDefaultAppDomain(a);
 		RegisterUnloadEvents(a);
-		ProgressLimit = 1;
+		ModuleLoaded = 1;
 	}
 
 	/// <summary>
 	/// The last load reference is gone: the module's exit clean-up runs.
 	/// </summary>
-	internal static void ffy() {
+	internal static void CleanupModule() {
 		ExitCleanupCallback(null);
 	}
 
 	/// <summary>
-	/// Keeps o as the lock object, in a GCHandle held by ContextHandle.
+	/// Keeps o as the lock object, in a GCHandle held by LockHandle.
 	/// </summary>
-	internal static void fgk(object o) {
-		ContextHandle = GCHandle.ToIntPtr(GCHandle.Alloc(o)).ToPointer();
+	internal static void ConstructLock(object o) {
+		LockHandle = GCHandle.ToIntPtr(GCHandle.Alloc(o)).ToPointer();
 	}
 
-	internal static object fgl() {
-		return ContextHandle == null ? null : GCHandle.FromIntPtr(new IntPtr(ContextHandle)).Target;
+	internal static object GetLockObject() {
+		return LockHandle == null ? null : GCHandle.FromIntPtr(new IntPtr(LockHandle)).Target;
 	}
 
-	internal static void fgm() {
-		if (ContextHandle == null)
+	internal static void DestroyLock() {
+		if (LockHandle == null)
 			return;
-		GCHandle.FromIntPtr(new IntPtr(ContextHandle)).Free();
-		ContextHandle = null;
+		GCHandle.FromIntPtr(new IntPtr(LockHandle)).Free();
+		LockHandle = null;
 	}
 
 	/// <summary>

@@ -289,6 +289,6 @@ public enum _D3DFORMAT {
 	D3DFMT_A8B8G8R8 = 32,
 }
 
-public enum __MIDL___MIDL_itf_mmdeviceapi_0000_0000_0001 { }
+public enum EDataFlow { }
 
-public enum __MIDL___MIDL_itf_mmdeviceapi_0000_0000_0002 { }
+public enum ERole { }

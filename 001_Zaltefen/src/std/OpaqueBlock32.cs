@@ -16,7 +16,7 @@ namespace std
 		[SpecialName]
 		public static unsafe void InitializeBlock(OpaqueBlock32* block)
 		{
-			Module1.efr(block, true, 0UL);
+			Module1.TidyString(block, true, 0UL);
 		}
 	}
 }

@@ -56,18 +56,18 @@ namespace msclr.interop
 
 		private unsafe void ___clean_up_for_deterministic_finalization()
 		{
-			Module1.fgz((void*) _ptr);
+			Module1.DeleteArray((void*) _ptr);
 		}
 
 		/// <summary>
-		/// Both branches pass _ptr to fgz, so the pointer is released whichever way disposal
+		/// Both branches pass _ptr to DeleteArray, so the pointer is released whichever way disposal
 		/// arrives.
 		/// </summary>
 		[HandleProcessCorruptedStateExceptions]
 		protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing_)
 		{
 			if (disposing_)
-				Module1.fgz((void*) _ptr);
+				Module1.DeleteArray((void*) _ptr);
 			else
 				___clean_up_for_deterministic_finalization();
 		}
