@@ -10,12 +10,12 @@ internal partial class Module1
 {
   internal static float fabsf(float _X)
   {
-    return (float) Math.Abs(_X);
+    return Math.Abs(_X);
   }
 
   internal static float fabs(float _X)
   {
-    return (float) Math.Abs(_X);
+    return Math.Abs(_X);
   }
 
   internal static float log10(float _X)
@@ -62,8 +62,7 @@ internal partial class Module1
   /// </summary>
   internal static float Log2f(float n)
   {
-    float num = (float) ((double) logf(n) / (double) logf(2.0f));
-    return num;
+    return (float) ((double) logf(n) / (double) logf(2.0f));
   }
 
   /// <summary>
@@ -72,9 +71,7 @@ internal partial class Module1
   /// </summary>
   internal static float MagnitudeSquared(float x, float y)
   {
-    float num1 = x;
-    float num2 = y;
-    return (float) ((double) num2 * (double) num2 + (double) num1 * (double) num1);
+    return (float) ((double) y * (double) y + (double) x * (double) x);
   }
 
   /// <summary>
@@ -83,10 +80,8 @@ internal partial class Module1
   /// </summary>
   internal static float Amplitude(float x, float y, float len)
   {
-    float num1 = x;
-    float num2 = y;
-    float num3 = (float) ((double) num2 * (double) num2 + (double) num1 * (double) num1);
-    return (float) ((double) num3 / (double) len);
+    float squared = (float) ((double) y * (double) y + (double) x * (double) x);
+    return (float) ((double) squared / (double) len);
   }
 
   /// <summary>
@@ -144,7 +139,7 @@ internal partial class Module1
   [SecuritySafeCritical]
   internal static unsafe int NoOpCookieCallback(void* cookie)
   {
-    GC.KeepAlive((object) int.MaxValue);
+    GC.KeepAlive(int.MaxValue);
     return 0;
   }
 
@@ -262,9 +257,9 @@ internal partial class Module1
       return;
     // CleanupModule runs only when this dropped the last load reference in LoadReferences. The app
     // exit callback runs either way.
-    bool failed = Interlocked.Decrement(ref LoadReferences) == 0;
+    bool lastReference = Interlocked.Decrement(ref LoadReferences) == 0;
     RunAppExitCallback();
-    if (!failed)
+    if (!lastReference)
       return;
     CleanupModule();
   }
@@ -280,9 +275,9 @@ internal partial class Module1
   {
     try
     {
-      bool flag = Interlocked.Decrement(ref LoadReferences) == 0;
+      bool lastReference = Interlocked.Decrement(ref LoadReferences) == 0;
       RunAppExitCallback();
-      if (!flag)
+      if (!lastReference)
         return;
       CleanupModule();
     }
@@ -292,7 +287,7 @@ internal partial class Module1
     }
     catch
     {
-      ThrowHandlerFailure(innerException, (Exception) null);
+      ThrowHandlerFailure(innerException, null);
     }
   }
 
@@ -314,14 +309,14 @@ internal partial class Module1
   [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
   internal static unsafe void LoadNativeModule(LanguageSupport* a)
   {
-    bool flag = false;
+    bool referenceTaken = false;
     RuntimeHelpers.PrepareConstrainedRegions();
     try
     {
       SetHandleTarget((NativeHandleCell*) a, "The C++ module failed to load.\n");
       // The increment sits in a finally block of a constrained region, so a thread abort cannot
-      // fall between the increment and setting flag. The catch blocks rely on flag to know whether
-      // to undo it.
+      // fall between the increment and setting referenceTaken. The catch blocks rely on it to know
+      // whether to undo it.
       RuntimeHelpers.PrepareConstrainedRegions();
       try
       {
@@ -329,7 +324,7 @@ internal partial class Module1
       finally
       {
         Interlocked.Increment(ref LoadReferences);
-        flag = true;
+        referenceTaken = true;
       }
       InitializeModule(a);
     }
@@ -337,15 +332,15 @@ internal partial class Module1
     {
       // The reference is released only if it was taken. The rethrown failure carries whatever
       // message the handle holds at that moment.
-      if (flag)
+      if (referenceTaken)
         ReleaseLoadReference(a, ex);
       ThrowModuleLoadFailure(GetHandleTarget((NativeHandleCell*) a), ex);
     }
     catch
     {
-      if (flag)
-        ReleaseLoadReference(a, (Exception) null);
-      ThrowModuleLoadFailure(GetHandleTarget((NativeHandleCell*) a), (Exception) null);
+      if (referenceTaken)
+        ReleaseLoadReference(a, null);
+      ThrowModuleLoadFailure(GetHandleTarget((NativeHandleCell*) a), null);
     }
   }
 
@@ -357,8 +352,8 @@ internal partial class Module1
   [SecuritySafeCritical]
   internal static unsafe NativeHandleCell* AllocateGcHandle(NativeHandleCell* a)
   {
-    IntPtr num = (IntPtr) GCHandle.Alloc((object) null);
-    *(void**) a = num.ToPointer();
+    IntPtr handle = (IntPtr) GCHandle.Alloc(null);
+    *(void**) a = handle.ToPointer();
     return a;
   }
 
@@ -367,8 +362,7 @@ internal partial class Module1
   internal static unsafe void FreeGcHandle(NativeHandleCell* a)
   {
     // The cell is zeroed after freeing so it no longer holds the freed handle value.
-    IntPtr num = new IntPtr(*(long*) a);
-    GCHandle handle = (GCHandle) num;
+    GCHandle handle = (GCHandle) new IntPtr(*(long*) a);
     handle.Free();
     *(long*) a = 0L;
   }
@@ -381,17 +375,15 @@ internal partial class Module1
   [DebuggerStepThrough]
   internal static unsafe NativeHandleCell* SetHandleTarget(NativeHandleCell* a, string t)
   {
-    IntPtr num = new IntPtr(*(long*) a);
-    GCHandle handle = (GCHandle) num;
-    handle.Target = (object) t;
+    GCHandle handle = (GCHandle) new IntPtr(*(long*) a);
+    handle.Target = t;
     return a;
   }
 
   [SecuritySafeCritical]
   internal static unsafe string GetHandleTarget(NativeHandleCell* a)
   {
-    IntPtr num = new IntPtr(*(long*) a);
-    GCHandle handle = (GCHandle) num;
+    GCHandle handle = (GCHandle) new IntPtr(*(long*) a);
     return (string) handle.Target;
   }
 
@@ -404,10 +396,9 @@ internal partial class Module1
   {
     if (LockHandle != null)
     {
-      IntPtr num = new IntPtr(LockHandle);
-      return (ValueType) GCHandle.FromIntPtr(num);
+      return GCHandle.FromIntPtr(new IntPtr(LockHandle));
     }
-    return (ValueType) null;
+    return null;
   }
 
   [DebuggerStepThrough]
@@ -476,13 +467,13 @@ internal partial class Module1
   [return: MarshalAs(UnmanagedType.U1)]
   internal static bool TryEnterLock()
   {
-    bool flag = false;
+    bool entered = false;
     if (HasLockObject())
     {
       EnterLockMonitor();
-      flag = true;
+      entered = true;
     }
-    return flag;
+    return entered;
   }
 
   [DebuggerStepThrough]
@@ -490,13 +481,13 @@ internal partial class Module1
   [return: MarshalAs(UnmanagedType.U1)]
   internal static bool TryExitLock()
   {
-    bool flag = false;
+    bool exited = false;
     if (HasLockObject())
     {
       ExitLockMonitor();
-      flag = true;
+      exited = true;
     }
-    return flag;
+    return exited;
   }
 
   [DebuggerStepThrough]
@@ -523,17 +514,16 @@ internal partial class Module1
   [DebuggerStepThrough]
   internal static unsafe int _initatexit_m()
   {
-    bool flag = true;
-    int num1 = 0;
-    if (BeginLockScope() == flag)
+    int result = 0;
+    if (BeginLockScope())
     {
-      IntPtr num2 = Marshal.AllocHGlobal(256);
-      __onexitbegin_m = (delegate*<void>*) EncodePointer(num2.ToPointer());
+      IntPtr list = Marshal.AllocHGlobal(256);
+      __onexitbegin_m = (delegate*<void>*) EncodePointer(list.ToPointer());
       __onexitend_m = __onexitbegin_m;
       __exit_list_size = 32UL;
-      num1 = 1;
+      result = 1;
     }
-    return num1;
+    return result;
   }
 
   /// <summary>
@@ -543,11 +533,10 @@ internal partial class Module1
   [SecurityCritical]
   internal static unsafe int _initatexit_app_domain()
   {
-    bool flag = true;
-    if (BeginLockScope() == flag)
+    if (BeginLockScope())
     {
-      IntPtr num = Marshal.AllocHGlobal(256);
-      __onexitbegin_app_domain = (delegate*<void>*) EncodePointer(num.ToPointer());
+      IntPtr list = Marshal.AllocHGlobal(256);
+      __onexitbegin_app_domain = (delegate*<void>*) EncodePointer(list.ToPointer());
       __onexitend_app_domain = __onexitbegin_app_domain;
       __exit_list_size_app_domain = 32UL;
     }

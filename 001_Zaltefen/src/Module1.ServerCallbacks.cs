@@ -207,8 +207,7 @@ internal partial class Module1 {
     internal static unsafe void SyncFullscreenAndQuickConnectState(void* context) {
         // context must be an IntPtr from a GCHandle on an RFServerWrapper that stays allocated
         // while the native server can raise callbacks.
-        IntPtr ip = new IntPtr(context);
-        GCHandle gch = GCHandle.FromIntPtr(ip);
+        GCHandle gch = GCHandle.FromIntPtr(new IntPtr(context));
         RFServerWrapper.RFServerWrapper serverWrapper = (RFServerWrapper.RFServerWrapper)gch.Target;
         IRFServerWrapperCallback serverCallback = serverWrapper.GetNativeCallback();
         // Both flags are read from the native server first, then each is pushed to the app as an
@@ -232,10 +231,8 @@ internal partial class Module1 {
 
     internal static unsafe void HandleAudioClientSetup(_RFServer* server, _AirplayAudioMode mode, int sampleRate, int numberOfChannels, int framesPerPacket, int minLatency, int clientIndex, void* context) {
         Logger.D("Audio client setup");
-        IntPtr ip = new IntPtr(context);
-        GCHandle gch = GCHandle.FromIntPtr(ip);
+        GCHandle gch = GCHandle.FromIntPtr(new IntPtr(context));
         RFServerWrapper.RFServerWrapper serverWrapper = (RFServerWrapper.RFServerWrapper)gch.Target;
-        IRFServerWrapperCallback serverCallback = serverWrapper.GetNativeCallback();
         // Native events can arrive before the connect event, so a missing client index is
         // registered here rather than dropped.
         RFWinClientConnection theClient = serverWrapper.GetClientWithIndex(clientIndex);
@@ -260,10 +257,8 @@ internal partial class Module1 {
 
     internal static unsafe void HandleAudioClientTeardown(_RFServer* server, int clientIndex, void* context) {
         System.Diagnostics.Debug.WriteLine("RFServerAudioTeardownClient");
-        IntPtr ip = new IntPtr(context);
-        GCHandle gch = GCHandle.FromIntPtr(ip);
+        GCHandle gch = GCHandle.FromIntPtr(new IntPtr(context));
         RFServerWrapper.RFServerWrapper serverWrapper = (RFServerWrapper.RFServerWrapper)gch.Target;
-        IRFServerWrapperCallback serverCallback = serverWrapper.GetNativeCallback();
         RFWinClientConnection theClient = serverWrapper.GetClientWithIndex(clientIndex);
         // Teardown also creates the client record if it is missing, so the audio flag is stored
         // even for an index not seen before.
@@ -278,8 +273,7 @@ internal partial class Module1 {
 
     internal static unsafe void HandleAudioSongInfo(_RFServer* server, int clientIndex, _SQString* artist, _SQString* album, _SQString* trackName, void* context) {
         System.Diagnostics.Debug.WriteLine("RFServerAudioHasSongInfo");
-        IntPtr ip = new IntPtr(context);
-        GCHandle gch = GCHandle.FromIntPtr(ip);
+        GCHandle gch = GCHandle.FromIntPtr(new IntPtr(context));
         RFServerWrapper.RFServerWrapper serverWrapper = (RFServerWrapper.RFServerWrapper)gch.Target;
         IRFServerWrapperCallback serverCallback = serverWrapper.GetNativeCallback();
         // Fire the server callback
@@ -288,8 +282,7 @@ internal partial class Module1 {
     
     internal static unsafe void HandleClientConnected(_RFServer* server, int clientIndex, void* context) {
         System.Diagnostics.Debug.WriteLine("RFServerClientDidConnect");
-        IntPtr ip = new IntPtr(context);
-        GCHandle gch = GCHandle.FromIntPtr(ip);
+        GCHandle gch = GCHandle.FromIntPtr(new IntPtr(context));
         RFServerWrapper.RFServerWrapper serverWrapper = (RFServerWrapper.RFServerWrapper)gch.Target;
         IRFServerWrapperCallback serverCallback = serverWrapper.GetNativeCallback();
         RFWinClientConnection theClient = serverWrapper.GetClientWithIndex(clientIndex);
@@ -304,14 +297,12 @@ internal partial class Module1 {
     
     internal static unsafe void HandleClientDisconnected(_RFServer* server, int clientIndex, void* context) {
         System.Diagnostics.Debug.WriteLine("RFServerClientDidDisconnect");
-        IntPtr ip = new IntPtr(context);
-        GCHandle gch = GCHandle.FromIntPtr(ip);
+        GCHandle gch = GCHandle.FromIntPtr(new IntPtr(context));
         RFServerWrapper.RFServerWrapper serverWrapper = (RFServerWrapper.RFServerWrapper)gch.Target;
         IRFServerWrapperCallback serverCallback = serverWrapper.GetNativeCallback();
         RFWinClientConnection theClient = serverWrapper.GetClientWithIndex(clientIndex);
         // The disconnect callback fires even when no client was found, with only the index.
         if (theClient != null) {
-            string theId = theClient.Id;
             serverWrapper.clients.Remove(theClient);
         }
         // Fire the server callback
@@ -320,8 +311,7 @@ internal partial class Module1 {
     
     internal static unsafe void HandleClientVisibilityRequest(_RFServer* server, int clientIndex, void* context) {
         System.Diagnostics.Debug.WriteLine("RFServerClientWantsVisibilityPermission");
-        IntPtr ip = new IntPtr(context);
-        GCHandle gch = GCHandle.FromIntPtr(ip);
+        GCHandle gch = GCHandle.FromIntPtr(new IntPtr(context));
         RFServerWrapper.RFServerWrapper serverWrapper = (RFServerWrapper.RFServerWrapper)gch.Target;
         IRFServerWrapperCallback serverCallback = serverWrapper.GetNativeCallback();
         RFWinClientConnection client = serverWrapper.GetClientWithIndex(clientIndex);
@@ -334,8 +324,7 @@ internal partial class Module1 {
 
     internal static unsafe void HandleServerStarted(_RFServer* server, void* context) {
         Logger.P("Server started");
-        IntPtr ip = new IntPtr(context);
-        GCHandle gch = GCHandle.FromIntPtr(ip);
+        GCHandle gch = GCHandle.FromIntPtr(new IntPtr(context));
         RFServerWrapper.RFServerWrapper serverWrapper = (RFServerWrapper.RFServerWrapper)gch.Target;
         IRFServerWrapperCallback serverCallback = serverWrapper.GetNativeCallback();
         // Fire the server callback
@@ -350,8 +339,7 @@ internal partial class Module1 {
         System.Diagnostics.Debug.WriteLine("RFServerShowOnscreenCode");
         // The native C string goes through an SQString before being copied into managed memory.
         string code = new string(SQStringCString(SQStringWithCString(onscreenCode, 0u)));
-        IntPtr ip = new IntPtr(context);
-        GCHandle gch = GCHandle.FromIntPtr(ip);
+        GCHandle gch = GCHandle.FromIntPtr(new IntPtr(context));
         RFServerWrapper.RFServerWrapper serverWrapper = (RFServerWrapper.RFServerWrapper)gch.Target;
         IRFServerWrapperCallback serverCallback = serverWrapper.GetNativeCallback();
         // Fire the server callback
@@ -359,8 +347,7 @@ internal partial class Module1 {
     }
     
     internal static unsafe void HandleNetworkListUpdated(_RFServer* server, void* context) {
-        IntPtr ip = new IntPtr(context);
-        GCHandle gch = GCHandle.FromIntPtr(ip);
+        GCHandle gch = GCHandle.FromIntPtr(new IntPtr(context));
         RFServerWrapper.RFServerWrapper serverWrapper = (RFServerWrapper.RFServerWrapper)gch.Target;
         // Fire the server callback
         serverWrapper.GetNativeCallback().RFServerWrapperUpdatedNetworkList();
@@ -368,8 +355,7 @@ internal partial class Module1 {
 
     internal static unsafe void HandleHideOnscreenCode(_RFServer *server, void* context) {
         System.Diagnostics.Debug.WriteLine("RFServerHideOnscreenCode");
-        IntPtr ip = new IntPtr(context);
-        GCHandle gch = GCHandle.FromIntPtr(ip);
+        GCHandle gch = GCHandle.FromIntPtr(new IntPtr(context));
         RFServerWrapper.RFServerWrapper serverWrapper = (RFServerWrapper.RFServerWrapper)gch.Target;
         IRFServerWrapperCallback serverCallback = serverWrapper.GetNativeCallback();
         // Fire the server callback
@@ -379,8 +365,7 @@ internal partial class Module1 {
     internal static unsafe void HandleMirroringBlankClient(_RFServer *server, int clientIndex, void* context) {
         System.Diagnostics.Debug.WriteLine("RFServerMirroringBlankClient");
         Logger.V("Blanking screen");
-        IntPtr ip = new IntPtr(context);
-        GCHandle gch = GCHandle.FromIntPtr(ip);
+        GCHandle gch = GCHandle.FromIntPtr(new IntPtr(context));
         RFServerWrapper.RFServerWrapper serverWrapper = (RFServerWrapper.RFServerWrapper)gch.Target;
         // Blanking is routed to whichever renderer this wrapper was set up to use.
         if (serverWrapper.useClassicRenderer)

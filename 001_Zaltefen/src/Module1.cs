@@ -12,8 +12,8 @@ internal partial class Module1
 	[SpecialName]
 	internal unsafe static std.exception_ptr* CopyExceptionPtr(std.exception_ptr* self, std.exception_ptr* _Rhs)
 	{
-		Module1.__ExceptionPtrCopy((void*)self, (void*)_Rhs);
-		return (std.exception_ptr*)self;
+		Module1.__ExceptionPtrCopy(self, _Rhs);
+		return self;
 	}
 
 	internal unsafe static void CopyIteratorBase(std._Iterator_base12* self, std._Container_base12* _Parent)
@@ -28,14 +28,14 @@ internal partial class Module1
 	[SpecialName]
 	internal unsafe static std.BiValue* AssignBi(std.BiValue* self, std.BiValue* source)
 	{
-		return (std.BiValue*)self;
+		return self;
 	}
 
 	[SpecialName]
 	internal unsafe static D3DXFLOAT16* AssignFloat16(D3DXFLOAT16* self, D3DXFLOAT16* source)
 	{
 		*(short*)self = *(short*)source;
-		return (D3DXFLOAT16*)self;
+		return self;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -54,7 +54,7 @@ internal partial class Module1
 
 	internal unsafe static void APVideoWindowsCaptureDestroy(_APVideoWindowsCapture* self)
 	{
-		Module1.free((void*)self);
+		Module1.free(self);
 	}
 
 	internal unsafe static _SQArray* GetCaptureArray(_APCaptureMethod* method)
@@ -108,7 +108,7 @@ internal partial class Module1
 	internal unsafe static msclr.interop.details.bp* AllocateBuffer(msclr.interop.details.bp* self, ulong _size)
 	{
 		*(long*)self = (long)Module1.NewArray(_size);
-		return (msclr.interop.details.bp*)self;
+		return self;
 	}
 
 	internal unsafe static void FreeBuffer(msclr.interop.details.bp* self)
@@ -275,7 +275,7 @@ internal partial class Module1
 	internal unsafe static ATL.CFileTimeSpan* AssignFileTimeSpan(ATL.CFileTimeSpan* self, ATL.CFileTimeSpan* span)
 	{
 		*(long*)self = *(long*)span;
-		return (ATL.CFileTimeSpan*)self;
+		return self;
 	}
 
 	internal static int _AfxInitManaged()
@@ -301,12 +301,12 @@ internal partial class Module1
 		void* handle = (void*)(*(long*)h);
 		*(long*)h = 0L;
 		*(long*)self = (long)handle;
-		return (ATL.CHandle*)self;
+		return self;
 	}
 
 	internal unsafe static void SetHandleValue(ATL.CHandle* self, void* h)
 	{
-		*(long*)self = (long)((ulong)h);
+		*(long*)self = (long)h;
 	}
 
 	internal unsafe static void* DetachHandle(ATL.CHandle* self)
@@ -355,7 +355,7 @@ internal partial class Module1
 		{
 			return -2147024362;
 		}
-		*(long*)ptResult = (long)(tLeft + tRight);
+		*ptResult = tLeft + tRight;
 		return 0;
 	}
 
@@ -479,7 +479,7 @@ internal partial class Module1
 		// A zero left operand returns early, because the overflow test below divides by tLeft.
 		if (tLeft == 0UL)
 		{
-			*(long*)ptResult = 0L;
+			*ptResult = 0UL;
 			return 0;
 		}
 		// With tLeft = 2^32, ulong.MaxValue / tLeft = 2^32 - 1, so any tRight of 2^32 or more is
@@ -488,7 +488,7 @@ internal partial class Module1
 		{
 			return -2147024362;
 		}
-		*(long*)ptResult = (long)(tLeft * tRight);
+		*ptResult = tLeft * tRight;
 		return 0;
 	}
 
@@ -608,7 +608,7 @@ internal partial class Module1
 	{
 		if (self != null)
 		{
-			Module1.free((void*)self);
+			Module1.free(self);
 		}
 	}
 
@@ -672,7 +672,7 @@ internal partial class Module1
 	internal unsafe static bool AreErrorCategoriesEqual(std.error_category* self, std.error_category* _Right)
 	{
 		// Categories are compared by address, not by content.
-		return (nint)self == (nint)_Right;
+		return self == _Right;
 	}
 
 	internal unsafe static int GetErrorCodeValue(std.error_code* self)
@@ -718,7 +718,7 @@ internal partial class Module1
 
 	internal unsafe static void CastMediaAppDestroy(CastMediaAppContext* appContext)
 	{
-		Module1.free((void*)appContext);
+		Module1.free(appContext);
 	}
 
 	/// <summary>
@@ -767,7 +767,7 @@ internal partial class Module1
 
 	internal unsafe static void DeallocateVi(std.ValueHandleB* self, sbyte* _Ptr, ulong _Count)
 	{
-		Module1.delete((void*)_Ptr);
+		Module1.delete(_Ptr);
 	}
 
 	internal unsafe static std.ValueHandleC* RebindAllocatorVg(std.ValueHandleC* self, std.ValueHandleC* _Al)
@@ -788,7 +788,7 @@ internal partial class Module1
 
 	internal unsafe static void DeallocateVg(std.ValueHandleC* self, sbyte* _Ptr, ulong count)
 	{
-		Module1.delete((void*)_Ptr);
+		Module1.delete(_Ptr);
 	}
 
 	internal unsafe static sbyte* AllocateVi(std.ValueHandleB* self, ulong _Count)
@@ -868,7 +868,7 @@ internal partial class Module1
 		{
 			if (!flag)
 			{
-				Module1.delete((void*)ptr, (void*)_Ptr);
+				Module1.delete(ptr, _Ptr);
 			}
 		}
 	}
@@ -922,7 +922,7 @@ internal partial class Module1
 		{
 			if (!flag)
 			{
-				Module1.delete((void*)ptr, (void*)_Ptr);
+				Module1.delete(ptr, _Ptr);
 			}
 		}
 	}
@@ -951,7 +951,7 @@ internal partial class Module1
 		{
 			if (!flag)
 			{
-				Module1.delete((void*)ptr, (void*)_Ptr);
+				Module1.delete(ptr, _Ptr);
 			}
 		}
 	}
@@ -1055,7 +1055,7 @@ internal partial class Module1
 		Module1.TidyString(self, true, 0UL);
 		if ((flags & 1U) != 0U)
 		{
-			Module1.delete((void*)self);
+			Module1.delete(self);
 		}
 		return self;
 	}
@@ -1108,7 +1108,7 @@ internal partial class Module1
 		if (arena == null && value != null)
 		{
 			Module1.TidyString(value, true, 0UL);
-			Module1.delete((void*)value);
+			Module1.delete(value);
 		}
 	}
 
@@ -1140,7 +1140,7 @@ internal partial class Module1
 	internal unsafe static google.protobuf.@internal.InternalMetadataWithArenaLite* SetMetadataArena(google.protobuf.@internal.InternalMetadataWithArenaLite* self, google.protobuf.Arena* arena)
 	{
 		*(long*)self = (long)arena;
-		return (google.protobuf.@internal.InternalMetadataWithArenaLite*)self;
+		return self;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -1152,7 +1152,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool IsZero(int value)
 	{
-		return ((value == 0) ? 1 : 0) != 0;
+		return value == 0;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -1231,7 +1231,7 @@ internal partial class Module1
 	internal unsafe static void SwapCastMessage(extensions.core_api.cast_channel.CastMessage* self, extensions.core_api.cast_channel.CastMessage* other)
 	{
 		// A self-swap is skipped, so InternalSwap never sees the same message on both sides.
-		if ((nint)other != (nint)self)
+		if (other != self)
 		{
 			Module1.InternalSwap(self, other);
 		}
@@ -1282,7 +1282,7 @@ internal partial class Module1
 
 	internal unsafe static void SwapAuthChallenge(extensions.core_api.cast_channel.AuthChallenge* self, extensions.core_api.cast_channel.AuthChallenge* other)
 	{
-		if ((nint)other != (nint)self)
+		if (other != self)
 		{
 			Module1.InternalSwap(self, other);
 		}
@@ -1327,7 +1327,7 @@ internal partial class Module1
 
 	internal unsafe static void SwapAuthResponse(extensions.core_api.cast_channel.AuthResponse* self, extensions.core_api.cast_channel.AuthResponse* other)
 	{
-		if ((nint)other != (nint)self)
+		if (other != self)
 		{
 			Module1.InternalSwap(self, other);
 		}
@@ -1376,7 +1376,7 @@ internal partial class Module1
 
 	internal unsafe static void SwapAuthError(extensions.core_api.cast_channel.AuthError* self, extensions.core_api.cast_channel.AuthError* other)
 	{
-		if ((nint)other != (nint)self)
+		if (other != self)
 		{
 			Module1.InternalSwap(self, other);
 		}
