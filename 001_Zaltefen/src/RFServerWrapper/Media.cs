@@ -95,8 +95,7 @@ namespace RFServerWrapper
 			string str = string.Concat(this._Name, " ", this._Id);
 			str = string.Concat(str, " ", this._IsSelected.ToString());
 			str = string.Concat(str, " ", this._Bus.ToString());
-			DateTime dateTime = this._LastUpdated;
-			str = string.Concat(str, " ", dateTime.ToString());
+			str = string.Concat(str, " ", this._LastUpdated.ToString());
 			return str;
 		}
 	}
@@ -173,32 +172,7 @@ namespace RFServerWrapper
 		/// </summary>
 		public override string ToString()
 		{
-			string str;
-			string str1;
-			string empty;
-			if (this._Id == null)
-			{
-				empty = "[null]";
-			}
-			else
-			{
-				empty = this._Id;
-			}
-			string str2 = string.Concat(" Id: ", empty);
-			if (this._Name == null)
-			{
-				str1 = "[null]";
-			}
-			else
-			{
-				str1 = this._Name;
-			}
-			string str3 = string.Concat(str2, string.Concat("Name: ", str1));
-			bool flag = this._IsIncluded;
-			string str4 = string.Concat(str3, string.Concat(" IsIncluded: ", flag.ToString()));
-			flag = this._IsPriority;
-			str = string.Concat(str4, string.Concat(" IsPriority: ", flag.ToString()));
-			return str;
+			return string.Concat(" Id: ", this._Id ?? "[null]", "Name: ", this._Name ?? "[null]", " IsIncluded: ", this._IsIncluded.ToString(), " IsPriority: ", this._IsPriority.ToString());
 		}
 	}
 
@@ -295,8 +269,7 @@ namespace RFServerWrapper
 			string str = string.Concat(this._Name, " ", this._Id);
 			str = string.Concat(str, " ", this._IsSelected.ToString());
 			str = string.Concat(str, " ", this._Bus.ToString());
-			DateTime dateTime = this._LastUpdated;
-			str = string.Concat(str, " ", dateTime.ToString());
+			str = string.Concat(str, " ", this._LastUpdated.ToString());
 			return str;
 		}
 	}

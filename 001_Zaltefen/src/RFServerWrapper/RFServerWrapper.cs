@@ -15,7 +15,7 @@ namespace RFServerWrapper {
 		public List<RFWinClientConnection> clients;
 		public unsafe _RFD3DRenderManager* classicRenderManager;
 		public unsafe _RFWindowsCameraCapture* cameraCaptureMethod;
-		public readonly Dictionary<Int32, String> clientFrameDicitonary;
+		public readonly Dictionary<Int32, String> clientFrameDictionary;
 		public String broadcastName;
 		public Boolean usingSystemName;
 		public String broadcastPassword;
@@ -59,25 +59,24 @@ namespace RFServerWrapper {
 		[return: MarshalAs(UnmanagedType.I1)]
 		public unsafe Boolean GetClientEmphasized(Int32 clientIndex) {
 			// The native call reports emphasis as an integer, and only 1 counts as emphasized.
-			Boolean emphasize = RFServerIsClientEmphasized(server, clientIndex) == 1;
-			return emphasize;
+			return RFServerIsClientEmphasized(server, clientIndex) == 1;
 		}
 		/// <summary>
 		/// Returns null both when no client list has been set and when no client has the given
 		/// index. The first match wins.
 		/// </summary>
 		public RFWinClientConnection GetClientWithIndex(Int32 clientIndex) {
-			RFWinClientConnection msg = null;
+			RFWinClientConnection found = null;
 			if (clients == null)
-				return msg;
+				return found;
 			foreach(RFWinClientConnection client in clients) {
 				if (client.Index == clientIndex) {
-					msg = client;
+					found = client;
 					break;
 				}
 			}
 
-			return msg;
+			return found;
 		}
 		/// <summary>
 		/// Returns the extra degrees to add to a client's rotation so the picture shows in its
@@ -100,8 +99,7 @@ namespace RFServerWrapper {
 				switch(currentOrientation) {
 					case 1:
 						Debug.WriteLine("\tcurrent orientation: left");
-						Int32 left = clientConnection.ForcedOrientation;
-						switch(left) {
+						switch(clientConnection.ForcedOrientation) {
 							case 2:
 								compensation = 180;
 								break;
@@ -118,8 +116,7 @@ namespace RFServerWrapper {
 						break;
 					case 2:
 						Debug.WriteLine("\tcurrent orientation: right");
-						Int32 right = clientConnection.ForcedOrientation;
-						switch(right) {
+						switch(clientConnection.ForcedOrientation) {
 							case 1:
 								compensation = 180;
 								break;
@@ -136,8 +133,7 @@ namespace RFServerWrapper {
 						break;
 					case 3:
 						Debug.WriteLine("\tcurrent orientation: bottom");
-						Int32 bottom = clientConnection.ForcedOrientation;
-						switch(bottom) {
+						switch(clientConnection.ForcedOrientation) {
 							case 1:
 								compensation = 90;
 								break;
@@ -154,8 +150,7 @@ namespace RFServerWrapper {
 						break;
 					case 4:
 						Debug.WriteLine("\tcurrent orientation: top");
-						Int32 top = clientConnection.ForcedOrientation;
-						switch(top) {
+						switch(clientConnection.ForcedOrientation) {
 							case 1:
 								compensation = 270;
 								break;
@@ -359,7 +354,7 @@ namespace RFServerWrapper {
 			SByte* cNameCString = (SByte*)cName.ToPointer();
 			// The system-name flag is sent before the name so the server applies the new name
 			// under the current mode.
-			RFServerSetUsingSystemName(server, usingSystemName ? true : false);
+			RFServerSetUsingSystemName(server, usingSystemName);
 			_SQString* nameStr = SQStringWithCString(cNameCString, 0u);
 			RFServerSetName(server, nameStr);
 			SQObjectRelease(nameStr);
@@ -378,14 +373,10 @@ namespace RFServerWrapper {
 			Marshal.FreeHGlobal(cName);
 		}
 		public unsafe void SetClientVisibility(Int32 clientIndex, [MarshalAs(UnmanagedType.I1)] Boolean isVisible) {
-			// The flag goes through an integer and back to a bool, so the native call receives
-			// exactly true or false.
-			Int32 visibleByte = (Int32)(isVisible ? 1 : 0);
-			RFServerSetClientVisibility(server, clientIndex, visibleByte > 0);
+			RFServerSetClientVisibility(server, clientIndex, isVisible);
 		}
 		public unsafe void SetClientEmphasized(Int32 clientIndex, [MarshalAs(UnmanagedType.I1)] Boolean emphasize) {
-			Int32 emphasizedByte = (Int32)(emphasize ? 1 : 0);
-			RFServerSetClientEmphasized(server, clientIndex, emphasizedByte);
+			RFServerSetClientEmphasized(server, clientIndex, emphasize ? 1 : 0);
 		}
 		[return: MarshalAs(UnmanagedType.I1)]
 		public Boolean SetClientCurrentlyStreaming(Int32 clientIndex, Int32 currentlyStreaming) {
@@ -556,9 +547,7 @@ namespace RFServerWrapper {
 		public unsafe void UpdateRemoteDisplayQuickConnectCode(String quickConnectCode) {
 			IntPtr cQuickConnectCode = Marshal.StringToHGlobalAnsi(quickConnectCode);
 			_SQString* quickConnectCodeStr = SQStringWithCString((SByte*)cQuickConnectCode.ToPointer(), 0u);
-			// The field is copied into a local and checked, so nothing is sent while no native
-			// server exists.
-			_RFServer* server = this.server;
+			// Nothing is sent while no native server exists.
 			if (server != null)
 				RFServerSetRemoteDisplayQuickConnectCode(server, quickConnectCodeStr);
 			SQObjectRelease(quickConnectCodeStr);
@@ -571,8 +560,7 @@ namespace RFServerWrapper {
 		/// Starts a recording with empty strings for all three user-info fields.
 		/// </summary>
 		public void StartRecordingClient(Int32 clientIndex, [MarshalAs(UnmanagedType.I1)] Boolean shouldShowFrame) {
-			String s = "";
-			StartRecordingClientWithUserInfo(clientIndex, shouldShowFrame, s, s, s);
+			StartRecordingClientWithUserInfo(clientIndex, shouldShowFrame, "", "", "");
 		}
 		public unsafe void StopRecordingClient(Int32 clientIndex) {
 			// Both flags are passed as true whenever a single client's recording is stopped.
@@ -629,11 +617,11 @@ namespace RFServerWrapper {
 		/// Keeps at most one frame per client index. A later call replaces the earlier frame.
 		/// </summary>
 		public void AddFrameToFrameDictionary(Int32 clientIndex, String frame) {
-			if (!clientFrameDicitonary.ContainsKey(clientIndex)) {
-				clientFrameDicitonary.Add(clientIndex, frame);
+			if (!clientFrameDictionary.ContainsKey(clientIndex)) {
+				clientFrameDictionary.Add(clientIndex, frame);
 			} else {
-				clientFrameDicitonary.Remove(clientIndex);
-				clientFrameDicitonary.Add(clientIndex, frame);
+				clientFrameDictionary.Remove(clientIndex);
+				clientFrameDictionary.Add(clientIndex, frame);
 			}
 		}
 
@@ -681,7 +669,7 @@ namespace RFServerWrapper {
 			if (useClassicRenderer) {
 				// Only the classic renderer tracks a dirty back buffer, and a native value of 1
 				// means dirty. The Direct3D 11 renderer always reports false.
-				return RFD3DRenderManagerGetMirroringBackBufferDirty(classicRenderManager, clientConnection.Index) == 1 ? true : false;
+				return RFD3DRenderManagerGetMirroringBackBufferDirty(classicRenderManager, clientConnection.Index) == 1;
 			}
 			return false;
 		}
@@ -691,7 +679,7 @@ namespace RFServerWrapper {
 				// The Direct3D 11 calls return HRESULT-style codes, where any non-negative value
 				// is success. The classic renderer draws on its own, so these methods report false
 				// for it.
-				return renderManager->vptr.renderMirroringRenderer(renderManager, clientIndex) >= 0 ? true : false;
+				return renderManager->vptr.renderMirroringRenderer(renderManager, clientIndex) >= 0;
 			}
 			return false;
 		}
@@ -717,7 +705,7 @@ namespace RFServerWrapper {
 		[return: MarshalAs(UnmanagedType.I1)]
 		public unsafe Boolean RendererMirroringSetWindowSize(Int32 clientIndex, Int32 width, Int32 height) {
 			if (!useClassicRenderer) {
-				return renderManager->vptr.updateMirroringRendererWindowSize(renderManager, clientIndex, (UInt32)width, (UInt32)height) >= 0 ? true : false;
+				return renderManager->vptr.updateMirroringRendererWindowSize(renderManager, clientIndex, (UInt32)width, (UInt32)height) >= 0;
 			}
 			return false;
 		}
@@ -741,14 +729,14 @@ namespace RFServerWrapper {
 		[return: MarshalAs(UnmanagedType.I1)]
 		public unsafe Boolean RendererVideoGetBackBufferDirty(RFWinClientConnection clientConnection) {
 			if (useClassicRenderer) {
-				return RFD3DRenderManagerGetVideoBackBufferDirty(classicRenderManager, clientConnection.Index) == 1 ? true : false;
+				return RFD3DRenderManagerGetVideoBackBufferDirty(classicRenderManager, clientConnection.Index) == 1;
 			}
 			return false;
 		}
 		[return: MarshalAs(UnmanagedType.I1)]
 		public unsafe Boolean RendererVideoRender(Int32 clientIndex) {
 			if (!useClassicRenderer) {
-				return renderManager->vptr.renderVideoRenderer(renderManager, clientIndex) >= 0 ? true : false;
+				return renderManager->vptr.renderVideoRenderer(renderManager, clientIndex) >= 0;
 			}
 			return false;
 		}
@@ -774,7 +762,7 @@ namespace RFServerWrapper {
 		[return: MarshalAs(UnmanagedType.I1)]
 		public unsafe Boolean RendererVideoSetWindowSize(Int32 clientIndex, Int32 width, Int32 height) {
 			if (!useClassicRenderer) {
-				return renderManager->vptr.updateVideoRendererWindowSize(renderManager, clientIndex, (UInt32)width, (UInt32)height) >= 0 ? true : false;
+				return renderManager->vptr.updateVideoRendererWindowSize(renderManager, clientIndex, (UInt32)width, (UInt32)height) >= 0;
 			}
 			return false;
 		}
@@ -1063,7 +1051,7 @@ namespace RFServerWrapper {
 		/// </summary>
 		public RFServerWrapper() {
 			clients = null;
-			clientFrameDicitonary = new Dictionary<Int32, String>();
+			clientFrameDictionary = new Dictionary<Int32, String>();
 		}
 	}
 }

@@ -83,10 +83,9 @@ namespace Zaltefen
 
 		private unsafe void ReleaseIconData()
 		{
-			_SQData* _SQData_ptr_ = iconData;
-			if (_SQData_ptr_ != null)
+			if (iconData != null)
 			{
-				Module1.SQObjectRelease((void*) _SQData_ptr_);
+				Module1.SQObjectRelease(iconData);
 				// Clearing the field makes a second Dispose a no-op.
 				iconData = null;
 			}

@@ -121,10 +121,6 @@ namespace Zaltefen
 		/// </summary>
 		private unsafe static void LogMessage(LogLevel level, String tag, String message)
 		{
-			sbyte* numPointer;
-			sbyte* numPointer1;
-			IntPtr intPtr;
-			IntPtr intPtr1;
 			_SQLogLevel sQLogLevel = default(_SQLogLevel);
 			switch (level)
 			{
@@ -162,15 +158,11 @@ namespace Zaltefen
 			// Tag and message are copied to ANSI buffers for the native call and freed right after
 			// it returns, so SQLog must not keep either pointer. A null string becomes a null
 			// pointer.
-			IntPtr intPtr2 = Marshal.StringToHGlobalAnsi(message);
-			numPointer1 = (sbyte*)intPtr2.ToPointer();
-			IntPtr intPtr3 = Marshal.StringToHGlobalAnsi(tag);
-			numPointer = (sbyte*)intPtr3.ToPointer();
-			Module1.SQLog(sQLogLevel, numPointer, 0, 0L, numPointer1, 0);
-			intPtr1 = new IntPtr((void*)numPointer1);
-			Marshal.FreeHGlobal(intPtr1);
-			intPtr = new IntPtr((void*)numPointer);
-			Marshal.FreeHGlobal(intPtr);
+			IntPtr messageBuffer = Marshal.StringToHGlobalAnsi(message);
+			IntPtr tagBuffer = Marshal.StringToHGlobalAnsi(tag);
+			Module1.SQLog(sQLogLevel, (sbyte*)tagBuffer.ToPointer(), 0, 0L, (sbyte*)messageBuffer.ToPointer(), 0);
+			Marshal.FreeHGlobal(messageBuffer);
+			Marshal.FreeHGlobal(tagBuffer);
 		}
 
 		public Logger()

@@ -56,7 +56,7 @@ namespace msclr.interop
 
 		private unsafe void ___clean_up_for_deterministic_finalization()
 		{
-			Module1.DeleteArray((void*) _ptr);
+			Module1.DeleteArray(_ptr);
 		}
 
 		/// <summary>
@@ -67,7 +67,7 @@ namespace msclr.interop
 		protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing_)
 		{
 			if (disposing_)
-				Module1.DeleteArray((void*) _ptr);
+				Module1.DeleteArray(_ptr);
 			else
 				___clean_up_for_deterministic_finalization();
 		}
@@ -107,14 +107,7 @@ namespace msclr.interop
 		[HandleProcessCorruptedStateExceptions]
 		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing_)
 		{
-			if (disposing_)
-			{
-				this._clean_up();
-			}
-			else
-			{
-				this._clean_up();
-			}
+			this._clean_up();
 		}
 
 		public void Dispose()
