@@ -246,11 +246,11 @@ internal partial class Module1 {
         // set up for this client.
         if (!theClient.IsMirroringSetup && !theClient.IsVideoSetup) {
             RFWinClientConnection clientObject = serverWrapper.GetClientWithIndex(clientIndex);
-            // The check against 1 keeps a repeated setup from firing a duplicate streaming state
-            // change.
-            if (clientObject != null && clientObject.CurrentlyStreaming != 1) {
-                clientObject.CurrentlyStreaming = 1;
-                serverWrapper.GetNativeCallback().RFServerWrapperClientDidChangeStreamingState(clientIndex, 1);
+            // The check against StreamingAudio keeps a repeated setup from firing a duplicate streaming
+            // state change.
+            if (clientObject != null && clientObject.CurrentlyStreaming != StreamingAudio) {
+                clientObject.CurrentlyStreaming = StreamingAudio;
+                serverWrapper.GetNativeCallback().RFServerWrapperClientDidChangeStreamingState(clientIndex, StreamingAudio);
             }
         }
     }
