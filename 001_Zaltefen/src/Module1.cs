@@ -77,16 +77,16 @@ internal partial class Module1
 		return 0;
 	}
 
-	internal unsafe static int IsValidWindow(HWND__* hwnd)
+	internal unsafe static int IsMinimizedOrInvalidWindow(HWND__* hwnd)
 	{
 		int result = 0;
 		if (hwnd != null)
 		{
-			int windowLongW = Module1.GetWindowLongW(hwnd, -16);
+			int style = Module1.GetWindowLongW(hwnd, -16);
 			// GWL_STYLE (-16) is read first. The result is 1 when the style has WS_MINIMIZE
 			// (0x20000000), when the style is 0, or when IsWindow rejects the handle. A null hwnd
 			// gives 0.
-			if ((windowLongW & 536870912) != 0 || windowLongW == 0 || Module1.IsWindow(hwnd) == 0)
+			if ((style & 536870912) != 0 || style == 0 || Module1.IsWindow(hwnd) == 0)
 			{
 				result = 1;
 			}
