@@ -31,7 +31,7 @@ internal partial class Module1
   {
     if (self == null)
       return;
-    free((void*) self);
+    free(self);
   }
 
   /// <summary>

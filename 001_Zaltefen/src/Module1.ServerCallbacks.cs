@@ -95,7 +95,7 @@ internal partial class Module1 {
             // new string(char*) copies up to the first null, so the buffer must be freed only
             // after this copy is made.
             result = new string(buffer);
-            free((void*)buffer);
+            free(buffer);
         }
         return result;
     }
@@ -190,7 +190,7 @@ internal partial class Module1 {
             try {
                 created = DirectX11RendererWrapper_ctor(memory);
             } catch {
-                delete((void*)memory);
+                delete(memory);
                 throw;
             }
         }
@@ -246,8 +246,8 @@ internal partial class Module1 {
         // set up for this client.
         if (!theClient.IsMirroringSetup && !theClient.IsVideoSetup) {
             RFWinClientConnection clientObject = serverWrapper.GetClientWithIndex(clientIndex);
-            // The check against StreamingAudio keeps a repeated setup from firing a duplicate streaming
-            // state change.
+            // The check against StreamingAudio keeps a repeated setup from firing a duplicate
+            // streaming state change.
             if (clientObject != null && clientObject.CurrentlyStreaming != StreamingAudio) {
                 clientObject.CurrentlyStreaming = StreamingAudio;
                 serverWrapper.GetNativeCallback().RFServerWrapperClientDidChangeStreamingState(clientIndex, StreamingAudio);

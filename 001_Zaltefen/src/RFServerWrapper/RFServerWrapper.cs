@@ -265,7 +265,7 @@ namespace RFServerWrapper {
 			broadcastName = bonjour;
 			broadcastPassword = password;
 			IntPtr cPassword = Marshal.StringToHGlobalAnsi(password);
-			void* passwordPtr = (void*)cPassword.ToPointer();
+			void* passwordPtr = cPassword.ToPointer();
 
 			IntPtr cBroadcastName = Marshal.StringToHGlobalAnsi(bonjour);
 			_SQString* broadcastNameStr = SQStringWithCString((SByte*)cBroadcastName.ToPointer(), 0u);
