@@ -7,8 +7,6 @@ using Reflector.Properties;
 using RFServerWrapper;
 
 using Zaltefen;
-using Zaltefen.Core;
-using Zaltefen.Core.Categories;
 
 using System.IO.Pipes;
 using System.Security.Principal;
@@ -18,7 +16,7 @@ using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Threading;
 
-using WPFObjects;
+using ZaltefenWPFObjects;
 
 namespace Reflector
 {

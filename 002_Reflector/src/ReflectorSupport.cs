@@ -291,13 +291,3 @@ namespace Reflector
         }
     }
 }
-
-namespace Reflector.utils
-{
-    /// <summary>
-    /// SecondaryWindows.cs imports this namespace, which holds no other type.
-    /// </summary>
-    internal static class NamespaceMarker
-    {
-    }
-}

@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Collections.ObjectModel;
 
-using Reflector.utils;
 using System.Windows.Resources;
 
 namespace Reflector
