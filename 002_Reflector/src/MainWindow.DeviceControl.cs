@@ -800,8 +800,7 @@ namespace Reflector
                     // The second argument is false only in BestForAppStore recording mode and true
                     // in every other mode.
                     ServerWrapper.StartRecordingClientWithUserInfo(deviceWindow.Device.ClientIndex,
-                        ((ReflectorSettings.RecordingMode == ReflectorSettings.RFRecordingMode.RFRecordingModeBestForAppStore) ?
-                        false : true),
+                        ReflectorSettings.RecordingMode != ReflectorSettings.RFRecordingMode.RFRecordingModeBestForAppStore,
                         LiveStreamDataInstance.EncodingType.ToString(),
                         LiveStreamDataInstance.StreamEndpoint,
                         LiveStreamDataInstance.StreamName);
@@ -818,7 +817,7 @@ namespace Reflector
                 ServerWrapper.StartRecordingVoiceOver(SelectedAudioInputDevice.Id);
             }
             // The same rule applies here: false only for BestForAppStore.
-            ServerWrapper.StartRecordingClient(clientIndex, ((ReflectorSettings.RecordingMode == ReflectorSettings.RFRecordingMode.RFRecordingModeBestForAppStore) ? false : true));
+            ServerWrapper.StartRecordingClient(clientIndex, ReflectorSettings.RecordingMode != ReflectorSettings.RFRecordingMode.RFRecordingModeBestForAppStore);
             UpdateRecordingState();
         }
 

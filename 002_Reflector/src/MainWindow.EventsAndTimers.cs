@@ -450,7 +450,7 @@ namespace Reflector {
         private void RefreshRenderersTimer_Tick(object sender, EventArgs e) {
             RefreshRenderersTimer.Stop();
             RefreshRenderers();
-            if (RefreshRenderersCount < 3) {
+            if (RefreshRenderersCount < REFRESHRENDERERSMAXATTEMPTS) {
                 RefreshRenderersCount++;
                 RefreshRenderersTimer.Start();
             }
@@ -717,8 +717,8 @@ namespace Reflector {
                 }
             } else {
                 foreach (RFWinWebcamDevice webcam in webcams) {
-                    string webcamName = webcam.Id;
-                    bool isMatch = string.Equals(webcamName, lastWebcamDevice, StringComparison.OrdinalIgnoreCase);
+                    string webcamId = webcam.Id;
+                    bool isMatch = string.Equals(webcamId, lastWebcamDevice, StringComparison.OrdinalIgnoreCase);
                     if (isMatch) {
                         webcam.IsSelected = true;
                         SetSelectedWebcamSource(webcam);
@@ -732,22 +732,22 @@ namespace Reflector {
         }
 
         private void CheckWebViewBrowserCompatibility() {
-            ZaltefenWebBrowserUtility.WebViewBrowserVersions wbv = ReflectorRegistrySettings.WebViewBrowserVersion;
+            ZaltefenWebBrowserUtility.WebViewBrowserVersions browserVersion = ReflectorRegistrySettings.WebViewBrowserVersion;
 
             // Any stored version other than MSEdge_NewChrome is replaced with it and saved.
-            bool c = false;
+            bool needsUpdate = false;
 
-            switch (wbv) {
+            switch (browserVersion) {
                 case ZaltefenWebBrowserUtility.WebViewBrowserVersions.MSEdge_NewChrome:
                     break;
                 default:
-                    c = true;
+                    needsUpdate = true;
                     break;
             }
 
-            if (c) {
-                wbv = ZaltefenWebBrowserUtility.WebViewBrowserVersions.MSEdge_NewChrome;
-                ReflectorRegistrySettings.StoreWebViewBrowserVersion(wbv);
+            if (needsUpdate) {
+                browserVersion = ZaltefenWebBrowserUtility.WebViewBrowserVersions.MSEdge_NewChrome;
+                ReflectorRegistrySettings.StoreWebViewBrowserVersion(browserVersion);
             }
         }
 

@@ -963,7 +963,7 @@ namespace Reflector
 		public void RFServerWrapperClientDidConnect(RFWinClientConnection clientConnection)
 		{
 			// Ignore connection if 'Use Built In Screen' is confogured
-			if ((ulong)clientConnection.DeviceType == 536870912)
+			if (clientConnection.DeviceType == RFWinClientDeviceType.RFWinClientDeviceLocalCamera)
 			{
 				return;
 			}

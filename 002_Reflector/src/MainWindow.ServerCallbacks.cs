@@ -102,7 +102,7 @@ namespace Reflector
 			}));
 		}
 
-		public void RFServerWarapperLicenseClearErrorMessage()
+		public void RFServerWrapperLicenseClearErrorMessage()
 		{
 			if (TrialWindowInstance != null)
 			{

@@ -147,7 +147,7 @@ namespace Reflector
                 // It is cleared afterwards so each request is applied once.
                 if (device.SwitchForFrameLessContent.HasValue)
                 {
-                    if (device.SwitchForFrameLessContent == true && device.SwitchForFrameLessContent == true)
+                    if (device.SwitchForFrameLessContent == true)
                     {
                         dw.WasFrameShownBefore = dw.IsFrameShown;
 
@@ -156,7 +156,7 @@ namespace Reflector
                             dw.ShowFrame(false, true);
                         }
                     }
-                    else if (dw.WasFrameShownBefore == true && dw.WasFrameShownBefore == true)
+                    else if (dw.WasFrameShownBefore == true)
                     {
                         // Clearing WasFrameShownBefore stops a second restore request from forcing
                         // the frame back on.
@@ -343,17 +343,17 @@ namespace Reflector
                 // A stored "true" means the user already picked Start Fresh. A missing or
                 // unparseable value leaves the flag false, so the question is asked.
                 string declinedRF2SettingsImport = GetKVStoreValue("DeclinedRF2SettingsImport", true);
-                bool shouldPromptAboutRF2SettingsOverwrite = false;
-                bool declinedRF2SettingsImportBool = shouldPromptAboutRF2SettingsOverwrite;
+                bool hasDeclinedRF2SettingsImport = false;
+                bool declinedRF2SettingsImportBool;
                 if (ZaltefenWPFObjects.ZaltefenWPFExtendedFunctionality.TryParseBool(declinedRF2SettingsImport, out declinedRF2SettingsImportBool))
                 {
-                    shouldPromptAboutRF2SettingsOverwrite = declinedRF2SettingsImportBool;
+                    hasDeclinedRF2SettingsImport = declinedRF2SettingsImportBool;
                 }
 
                 // The prompt appears only while no refusal is stored, so choosing Start Fresh
                 // stops it for good. Importing stores nothing, so the prompt can return while
                 // migration is still possible.
-                if (!shouldPromptAboutRF2SettingsOverwrite)
+                if (!hasDeclinedRF2SettingsImport)
                 {
                     ImportSettingsMessageWindow = new ZaltefenWPFControls.MessageWindow("You previously used Reflector 2 on this computer. Do you want to import your previous settings?", "Import Settings", "Import", "Start Fresh");
                     ImportSettingsMessageWindow.ShowDialog();
@@ -1329,17 +1329,17 @@ namespace Reflector
             if (enableDebugTimer)
             {
                 Logger.P("Enable debug timer");
-                double debugTimerIntreval = ReflectorConfigSettings.DebugTimerInterval;
+                double debugTimerInterval = ReflectorConfigSettings.DebugTimerInterval;
                 // A NaN interval falls back to CONTEXTMENUTASKBARSPACING.
-                if (Double.IsNaN(debugTimerIntreval))
+                if (Double.IsNaN(debugTimerInterval))
                 {
-                    debugTimerIntreval = CONTEXTMENUTASKBARSPACING;
+                    debugTimerInterval = CONTEXTMENUTASKBARSPACING;
                 }
 
                 DebugTimer = new System.Windows.Threading.DispatcherTimer();
                 // The configured interval is in seconds and is converted to milliseconds. For
                 // example, 2.5 becomes 2500 ms. The fraction of a millisecond is truncated.
-                DebugTimer.Interval = new TimeSpan(0, 0, 0, 0, (int)((double)debugTimerIntreval * 1000.0));
+                DebugTimer.Interval = new TimeSpan(0, 0, 0, 0, (int)(debugTimerInterval * 1000.0));
                 DebugTimer.Tick += DebugTimer_Tick;
                 DebugTimer.Start();
             }

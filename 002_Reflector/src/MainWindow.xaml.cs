@@ -639,7 +639,6 @@ namespace Reflector
 
             if (sender != null && sender.GetType() == typeof(DeviceWindow))
             {
-                var window = (DeviceWindow)sender;
                 UpdateDeviceWindowLayout(forceArrange: true);
             }
 
