@@ -137,7 +137,6 @@ namespace Reflector
             {
                 GracefullyHandleException(exception);
 
-                App currentApp = (App)(App.Current);
                 App.Current.Shutdown();
             }));
         }

@@ -56,9 +56,9 @@ namespace Reflector
 			CheckPreferenceOverrides();
 			// The recording background cannot be Transparent. The name is compared
 			// case-insensitively, and if no such entry exists nothing is removed.
-			var rccColors = RecordingColorPicker.StandardColors;
+			var standardColors = RecordingColorPicker.StandardColors;
 			Xceed.Wpf.Toolkit.ColorItem colorItemToRemove = null;
-			foreach (var item in rccColors)
+			foreach (var item in standardColors)
 			{
 				if (item.Name.ToUpper() == "TRANSPARENT")
 				{
@@ -66,9 +66,9 @@ namespace Reflector
 					break;
 				}
 			}
-			rccColors.Remove(colorItemToRemove);
+			standardColors.Remove(colorItemToRemove);
 			// The edited collection is assigned back to the picker.
-			RecordingColorPicker.StandardColors = rccColors;
+			RecordingColorPicker.StandardColors = standardColors;
 			PreferencesTabControlDirectorTab.Visibility = Visibility.Visible;
 			PreferencesTabControlStudentTab.Visibility = Visibility.Visible;
 			YouTubeAccountLabel.Visibility = Visibility.Visible;
@@ -121,9 +121,9 @@ namespace Reflector
 			{
 				var resType = (RFServerWrapperOptimizeMode)((ComboBoxItem)DefaultResolutionComboBox.SelectedItem).Tag;
 				var aspectRatio = (ReflectorSettings.RFRecordingResolution)((ComboBoxItem)ResolutionComboBox.SelectedItem).Tag;
-				var xStr = resType.ToString().Replace("RFServerWrapperOptimize", "");
-				var yStr = aspectRatio.ToString().Replace("RFRecording", "");
-				var goodAspectRatio = !(((resType == RFServerWrapperOptimizeMode.RFServerWrapperOptimizeiPhone6Plus) && (aspectRatio == ReflectorSettings.RFRecordingResolution.RFRecordingiPhone6)) || ((resType == RFServerWrapperOptimizeMode.RFServerWrapperOptimizeiPhone6) && (aspectRatio == ReflectorSettings.RFRecordingResolution.RFRecordingiPhone6Plus))) && xStr.ToLower().Contains(yStr.ToLower());
+				var optimizeModeName = resType.ToString().Replace("RFServerWrapperOptimize", "");
+				var resolutionName = aspectRatio.ToString().Replace("RFRecording", "");
+				var goodAspectRatio = !(((resType == RFServerWrapperOptimizeMode.RFServerWrapperOptimizeiPhone6Plus) && (aspectRatio == ReflectorSettings.RFRecordingResolution.RFRecordingiPhone6)) || ((resType == RFServerWrapperOptimizeMode.RFServerWrapperOptimizeiPhone6) && (aspectRatio == ReflectorSettings.RFRecordingResolution.RFRecordingiPhone6Plus))) && optimizeModeName.ToLower().Contains(resolutionName.ToLower());
 				if (!goodAspectRatio)
 				{
 					DefaultResolutionComboBox.SelectedItem = item;
@@ -158,7 +158,7 @@ namespace Reflector
 
 			var affectedNetworkInterface = (RFNetworkInterface)cb.DataContext;
 			// The cell checkboxes are bound OneWay, so the model is updated here by hand.
-			affectedNetworkInterface.IsEnabled = (cb.IsChecked == true) ? true : false;
+			affectedNetworkInterface.IsEnabled = cb.IsChecked == true;
 			SetApplyButtonIsEnabled(true);
 		}
 
@@ -176,7 +176,7 @@ namespace Reflector
 			}
 
 			var affectedNetworkInterface = (RFNetworkInterface)cb.DataContext;
-			affectedNetworkInterface.IsPreferred = (cb.IsChecked == true) ? true : false;
+			affectedNetworkInterface.IsPreferred = cb.IsChecked == true;
 
 			// At most one interface is preferred at a time: marking one clears the flag on all
 			// others. Clearing a preferred box leaves none preferred.
@@ -758,8 +758,8 @@ namespace Reflector
 		{
 			// When the wrapper reports no support, the Miracast combo is disabled but keeps its
 			// loaded value.
-			var macCanMiracast = MainWindow.ServerWrapper.GetIsMiracastSupported();
-			MiracastEnabledComboBox.IsEnabled = macCanMiracast;
+			var isMiracastSupported = MainWindow.ServerWrapper.GetIsMiracastSupported();
+			MiracastEnabledComboBox.IsEnabled = isMiracastSupported;
 		}
 
 		private void RefreshNetworkInterfaces()
@@ -873,9 +873,9 @@ namespace Reflector
 			}
 			// These casts assume a selection exists, which InitializeComboBoxOptions guarantees by
 			// selecting a default.
-			var displayAirPlayDevicesInPublic = (bool)((ComboBoxItem)AirPlayEnabledComboBox.SelectedItem).Tag;
-			var displayChromecastDevicesInPublic = (bool)((ComboBoxItem)CastEnabledComboBox.SelectedItem).Tag;
-			var displayMiracastDevicesInPublic = (bool)((ComboBoxItem)MiracastEnabledComboBox.SelectedItem).Tag;
+			var disableAirPlay = (bool)((ComboBoxItem)AirPlayEnabledComboBox.SelectedItem).Tag;
+			var disableChromecast = (bool)((ComboBoxItem)CastEnabledComboBox.SelectedItem).Tag;
+			var disableMiracast = (bool)((ComboBoxItem)MiracastEnabledComboBox.SelectedItem).Tag;
 			var fullscreen = DisplayFullscreenCheckBox.IsChecked.Value;
 			// Color.ToString gives the "#AARRGGBB" form; opaque red becomes "#FFFF0000". The
 			// change check compares strings, so a stored "Red" reads as changed even though it is
@@ -956,15 +956,15 @@ namespace Reflector
 			{
 				ReflectorSettings.DefaultScaleValueChanged = true;
 			}
-			if (ReflectorSettings.DisableAirPlay != displayAirPlayDevicesInPublic)
+			if (ReflectorSettings.DisableAirPlay != disableAirPlay)
 			{
 				ReflectorSettings.DisableAirPlayValueChanged = true;
 			}
-			if (ReflectorSettings.DisableChromecast != displayChromecastDevicesInPublic)
+			if (ReflectorSettings.DisableChromecast != disableChromecast)
 			{
 				ReflectorSettings.DisableChromecastValueChanged = true;
 			}
-			if (ReflectorSettings.DisableMiracast != displayMiracastDevicesInPublic)
+			if (ReflectorSettings.DisableMiracast != disableMiracast)
 			{
 				ReflectorSettings.DisableMiracastValueChanged = true;
 			}
@@ -1025,9 +1025,9 @@ namespace Reflector
 			ReflectorSettings.CustomBaseAudioPort = basePort;
 			ReflectorSettings.DefaultResolution = resolution;
 			ReflectorSettings.DefaultScale = scale;
-			ReflectorSettings.DisableAirPlay = displayAirPlayDevicesInPublic;
-			ReflectorSettings.DisableChromecast = displayChromecastDevicesInPublic;
-			ReflectorSettings.DisableMiracast = displayMiracastDevicesInPublic;
+			ReflectorSettings.DisableAirPlay = disableAirPlay;
+			ReflectorSettings.DisableChromecast = disableChromecast;
+			ReflectorSettings.DisableMiracast = disableMiracast;
 			ReflectorSettings.DisplayFullscreen = fullscreen;
 			ReflectorSettings.FullscreenBackground = fullscreenBackground;
 			ReflectorSettings.LoggingLevel = loggingLevel;
@@ -1168,7 +1168,7 @@ namespace Reflector
 					}
 				}
 			}
-			if (rm == 0)
+			if (rm == ReflectorSettings.RFRecordingMode.RFRecordingModeAllConnectedDevices)
 			{
 				ResolutionWarning.Visibility = Visibility.Collapsed;
 			}
@@ -1188,8 +1188,8 @@ namespace Reflector
 				{
 					var resType = (RFServerWrapperOptimizeMode)((ComboBoxItem)DefaultResolutionComboBox.SelectedItem).Tag;
 					var aspectRatio = (ReflectorSettings.RFRecordingResolution)((ComboBoxItem)ResolutionComboBox.SelectedItem).Tag;
-					var xStr = resType.ToString().Replace("RFServerWrapperOptimize", "");
-					var yStr = aspectRatio.ToString().Replace("RFRecording", "");
+					var optimizeModeName = resType.ToString().Replace("RFServerWrapperOptimize", "");
+					var resolutionName = aspectRatio.ToString().Replace("RFRecording", "");
 					// The recording resolution counts as matching when the connection mode's enum
 					// name, minus "RFServerWrapperOptimize", contains the recording enum name,
 					// minus "RFRecording", ignoring case. For example "iPad" contains "ipad", so
@@ -1197,7 +1197,7 @@ namespace Reflector
 					// plain substring test would let "iPhone6Plus" match "iPhone6", so the two
 					// iPhone 6 pairings are excluded explicitly. Automatic always matches.
 					// Renaming either enum's members changes this result.
-					var goodAspectRatio = (!(((resType == RFServerWrapperOptimizeMode.RFServerWrapperOptimizeiPhone6Plus) && (aspectRatio == ReflectorSettings.RFRecordingResolution.RFRecordingiPhone6)) || ((resType == RFServerWrapperOptimizeMode.RFServerWrapperOptimizeiPhone6) && (aspectRatio == ReflectorSettings.RFRecordingResolution.RFRecordingiPhone6Plus))) && xStr.ToLower().Contains(yStr.ToLower())) || (aspectRatio == ReflectorSettings.RFRecordingResolution.RFRecordingAutomatic);
+					var goodAspectRatio = (!(((resType == RFServerWrapperOptimizeMode.RFServerWrapperOptimizeiPhone6Plus) && (aspectRatio == ReflectorSettings.RFRecordingResolution.RFRecordingiPhone6)) || ((resType == RFServerWrapperOptimizeMode.RFServerWrapperOptimizeiPhone6) && (aspectRatio == ReflectorSettings.RFRecordingResolution.RFRecordingiPhone6Plus))) && optimizeModeName.ToLower().Contains(resolutionName.ToLower())) || (aspectRatio == ReflectorSettings.RFRecordingResolution.RFRecordingAutomatic);
 					if (!goodAspectRatio)
 					{
 						ResolutionWarning.Visibility = Visibility.Visible;
