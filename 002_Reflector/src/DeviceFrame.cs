@@ -1469,30 +1469,30 @@ namespace Reflector
         /// </summary>
         public static string GetCastRatioString(CastDeviceRatio ratio)
         {
-            string str = "";
+            string ratioString = "";
             switch (ratio)
             {
                 case CastDeviceRatio.RFCastDeviceRatio4_3:
-                    str = "4:3";
+                    ratioString = "4:3";
                     break;
 
                 case CastDeviceRatio.RFCastDeviceRatio3_2:
-                    str = "3:2";
+                    ratioString = "3:2";
                     break;
 
                 case CastDeviceRatio.RFCastDeviceRatio16_9:
-                    str = "16:9";
+                    ratioString = "16:9";
                     break;
 
                 case CastDeviceRatio.RFCastDeviceRatio16_10:
-                    str = "16:10";
+                    ratioString = "16:10";
                     break;
 
                 case CastDeviceRatio.RFCastDeviceRatio5_3:
-                    str = "5:3";
+                    ratioString = "5:3";
                     break;
             }
-            return str;
+            return ratioString;
         }
 
         /// <summary>
@@ -2011,14 +2011,14 @@ namespace Reflector
                 // Black"], and the first two are rejoined as "Galaxy Phone 16:9". With four or
                 // more parts only the first two are rejoined.
                 string[] parts = deviceFrameAndColor.Split(':');
-                string str = parts[0];
+                string typeName = parts[0];
                 if (parts.Count() > 2)
                 {
-                    str += ":" + parts[1];
+                    typeName += ":" + parts[1];
                 }
                 // Trailing spaces are removed and case is ignored before the exact match. Apple
                 // types leave the ratio Unknown, which is what their catalogue entries carry.
-                switch (str.TrimEnd().ToLower())
+                switch (typeName.TrimEnd().ToLower())
                 {
                     case "iphone 4s":
                         {

@@ -147,14 +147,14 @@ namespace Reflector {
         /// </summary>
         private bool CheckBrowserVersion()
         {
-            int v = default(int);
+            int majorVersion = 0;
             // Reads the major version of the installed Internet Explorer engine from a short-lived
             // Windows Forms control, disposed at once. Version 10 fails and 11 passes.
             using (System.Windows.Forms.WebBrowser browser = new System.Windows.Forms.WebBrowser()) {
-                v = browser.Version.Major;
+                majorVersion = browser.Version.Major;
             }
 
-            if (v < MINIEVERSION) {
+            if (majorVersion < MINIEVERSION) {
                 return false;
             }
             return true;

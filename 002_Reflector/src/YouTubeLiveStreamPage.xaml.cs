@@ -1168,11 +1168,11 @@ namespace Reflector
                 {
                     Uri fileUri = new Uri("pack://application:,,,/" + Assembly.GetExecutingAssembly().GetName().Name + ";component/Resources/Google API/client_secrets.json"
                         , UriKind.RelativeOrAbsolute);
-                    var xamlStream = Application.GetResourceStream(fileUri);
-                    byte[] byteArray = new byte[xamlStream.Stream.Length];
+                    var resourceStream = Application.GetResourceStream(fileUri);
+                    byte[] byteArray = new byte[resourceStream.Stream.Length];
 
-                    xamlStream.Stream.Read(byteArray, 0, byteArray.Length);
-                    xamlStream.Stream.Dispose();
+                    resourceStream.Stream.Read(byteArray, 0, byteArray.Length);
+                    resourceStream.Stream.Dispose();
 
                     try
                     {
